@@ -95,7 +95,7 @@ public class BuildButton : MonoBehaviour
         // 代价2
         cost2Area.SetActive(false);
         // The second cost is shown only when it has a type and is above zero.
-        if (building.costType2 != ResConfig.BasicType.None && SFloat.CompareTo(building.GetBuildCost2(), SFloat.Zero) > 0)
+        if (building.costType2 != ResConfig.BasicType.Null && SFloat.CompareTo(building.GetBuildCost2(), SFloat.Zero) > 0)
         {
             cost2Area.SetActive(true);
             cost2Text.text = DigitsConfig.Instance.ShowSFloat(building.GetBuildCost2());
@@ -104,19 +104,19 @@ public class BuildButton : MonoBehaviour
 
         buildText.text = building.buildingName;
         // 输入2
-        if (building.inputType2 == ResConfig.Type.None)
+        if (building.inputType2 == ResConfig.Type.Null)
         {
             input2Area.SetActive(false);
         }
         else
         {
             // Only hides areas, never reactivates them, so a reused button keeps an area hidden
-            // after a None input.
+            // after a Null input.
             input2Icon.sprite = ResConfig.Instance.resDict[building.inputType2].spriteImage;
         }
 
         // 输入1
-        if (building.inputType1 == ResConfig.Type.None)
+        if (building.inputType1 == ResConfig.Type.Null)
         {
             inputArea.SetActive(false);
         }
@@ -185,7 +185,7 @@ public class BuildButton : MonoBehaviour
             cost1Text.color = Color.white;
         }
 
-        if (building.costType2 != ResConfig.BasicType.None &&
+        if (building.costType2 != ResConfig.BasicType.Null &&
             !ResManager.IsEnough(building.costType2, building.GetBuildCost2()))
         {
             cost2Text.color = new Color(0.9f, 0.3f, 0.3f);
@@ -202,7 +202,7 @@ public class BuildButton : MonoBehaviour
         if (!canBuild)
         {
             timeText.transform.parent.gameObject.SetActive(true);
-            if (building.costType2 == ResConfig.BasicType.None)
+            if (building.costType2 == ResConfig.BasicType.Null)
             {
                 // Time to afford is the shortfall divided by the production rate.
                 timeText.text = SFloat.GetTimer(ResManager.generateBasicRes[building.costType1],
@@ -315,7 +315,7 @@ public class BuildButton : MonoBehaviour
         if (canBuild)
         {
             ResManager.ReduceBasicRes(building.costType1, building.GetBuildCost1());
-            if (building.costType2 != ResConfig.BasicType.None)
+            if (building.costType2 != ResConfig.BasicType.Null)
             {
                 ResManager.ReduceBasicRes(building.costType2, building.GetBuildCost2());
             }
@@ -329,7 +329,7 @@ public class BuildButton : MonoBehaviour
                       + DigitsConfig.Instance.ShowSFloat(building.GetBuildCost1())
                       + ResConfig.Instance.basicResDict[building.costType1].basicResName + ", 而你只有"
                       + DigitsConfig.Instance.ShowSFloat(ResManager.basicRes[building.costType1]));
-            if (building.costType2 != ResConfig.BasicType.None)
+            if (building.costType2 != ResConfig.BasicType.Null)
             {
                 Debug.Log("以及需要" + DigitsConfig.Instance.ShowSFloat(building.GetBuildCost2())
                           + ResConfig.Instance.basicResDict[building.costType2].basicResName +

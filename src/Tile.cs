@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Config;
 using Manager;
-using Map;
 using UnityEngine;
 using UnityEngine.UI;
 using Utils;

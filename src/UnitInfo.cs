@@ -58,8 +58,8 @@ public class UnitInfo : MonoBehaviour
         lvText.text = unit.lv.ToString();
 
         aktText.text = unit.atk.ToString();
-        // Any attack type other than Phy is labelled as magic.
-        if (unit.atkType == Config.UnitConfig.AtkType.Phy)
+        // Any attack type other than Physics is labelled as magic.
+        if (unit.atkType == Config.UnitConfig.AtkType.Physics)
         {
             atkTypeText.text = "物理";
         } else

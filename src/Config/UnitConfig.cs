@@ -41,6 +41,7 @@ namespace Config {
             Mobu,           //Boss时死亡对象 普通小怪
             Boss,           //Boss
             Explode,         //自爆怪
+            KnifeMag,       //魔刀
         }
 
         public GameObject[] UnitList;

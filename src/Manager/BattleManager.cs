@@ -310,7 +310,7 @@ namespace Manager
             if(markCamp == UnitConfig.Camp.Hero){
                 // 敌人列表从前往后选中小队
                 for(int j=0;j<8;j++) if(enemy[j].man>0){
-                    if(hero[markI].atkType == UnitConfig.Attribute.Physical)
+                    if(hero[markI].atkType == UnitConfig.AtkType.Physics)
                         dmg = hero[markI].atk / enemy[j].def;
                     else dmg = hero[markI].atk / enemy[j].mad;
                     dmg = Mathf.Min(dmg, enemy[j].man);
@@ -339,7 +339,7 @@ namespace Manager
                         break;
                     }
                     // 进行普通攻击
-                    if(enemy[markI].atkType == UnitConfig.Attribute.Physical)
+                    if(enemy[markI].atkType == UnitConfig.AtkType.Physics)
                         dmg = enemy[markI].atk / hero[j].def;
                     else dmg = enemy[markI].atk / hero[j].mad;
                     

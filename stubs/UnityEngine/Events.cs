@@ -1,0 +1,45 @@
+// Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvent with its runtime listeners.
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+
+    public class UnityEvent
+    {
+        private readonly List<UnityAction> _listeners = new List<UnityAction>();
+
+        public void AddListener(UnityAction call) => _listeners.Add(call);
+
+        public void RemoveListener(UnityAction call) => _listeners.Remove(call);
+
+        public void Invoke()
+        {
+            foreach (UnityAction call in _listeners.ToArray())
+            {
+                call();
+            }
+        }
+    }
+
+    public class UnityEvent<T0>
+    {
+        private readonly List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call) => _listeners.Add(call);
+
+        public void RemoveListener(UnityAction<T0> call) => _listeners.Remove(call);
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (UnityAction<T0> call in _listeners.ToArray())
+            {
+                call(arg0);
+            }
+        }
+    }
+}

@@ -11,7 +11,7 @@ using UnityEngine.Events;
 /// </summary>
 public class TimeSync : MonoBehaviour
 {
-    private const string TimeServerUrl = "https://api.m.taobao.com/rest/api3.do?api=mtop.common.getTimestamp";
+    public static string TimeServerUrl = "https://api.m.taobao.com/rest/api3.do?api=mtop.common.getTimestamp";
     
     private static DateTime _syncedTimeUtc;
     private static float _syncedTimeUnity;

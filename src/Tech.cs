@@ -43,6 +43,7 @@ public class Tech : MonoBehaviour
     private void Start()
     {
         ResManager.OnTechChanged += UpdateButtonUi;
+        button.onClick.AddListener(Upgrade);
         // Captured in Start so Reset returns to the level set in the scene, not the level reached
         // by upgrading.
         _defaultLv = lv;

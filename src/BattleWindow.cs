@@ -63,8 +63,8 @@ public class BattleWindow : MonoBehaviour
         // UpdateUi builds the unit-to-slot maps before the battle starts, so event callbacks can
         // find each unit.
         currentEnemyGroup = enemyGroup;
-        UpdateUi();
         gameObject.SetActive(true);
+        UpdateUi();
         battleManager.StartBattle(UnitManager.Instance.myUnits, currentEnemyGroup.units);
     }
 
@@ -95,11 +95,11 @@ public class BattleWindow : MonoBehaviour
         {
             if (item && item.man > 0)
             {
+                gos[order].SetActive(true);
                 gos[order].GetComponent<Image>().sprite = item.spriteImage;
                 ChangeText(gos[order], item);
                 gos[order].GetComponent<Image>().enabled = true;
                 gos[order].transform.GetChild(0).GetComponent<Image>().enabled = true;
-                gos[order].SetActive(true);
                 // 这个的目的是因为展示顺序可能不是按照战斗的顺序的
                 // 所以需要获得战斗的顺序，才能更改UI
                 _unitNo.Add(item, _tmpNo);

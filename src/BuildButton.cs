@@ -94,8 +94,9 @@ public class BuildButton : MonoBehaviour
         cost1Icon.sprite = ResConfig.Instance.basicResDict[building.costType1].spriteImage;
         // 代价2
         cost2Area.SetActive(false);
-        // The second cost is shown only when it has a type and is above zero.
-        if (building.costType2 != ResConfig.BasicType.Null && SFloat.CompareTo(building.GetBuildCost2(), SFloat.Zero) > 0)
+        // The second cost is shown only when it has a type (Tech marks none, as in UpgradeButton) and
+        // is above zero.
+        if (building.costType2 != ResConfig.BasicType.Tech && SFloat.CompareTo(building.GetBuildCost2(), SFloat.Zero) > 0)
         {
             cost2Area.SetActive(true);
             cost2Text.text = DigitsConfig.Instance.ShowSFloat(building.GetBuildCost2());
@@ -185,7 +186,7 @@ public class BuildButton : MonoBehaviour
             cost1Text.color = Color.white;
         }
 
-        if (building.costType2 != ResConfig.BasicType.Null &&
+        if (building.costType2 != ResConfig.BasicType.Tech &&
             !ResManager.IsEnough(building.costType2, building.GetBuildCost2()))
         {
             cost2Text.color = new Color(0.9f, 0.3f, 0.3f);
@@ -202,7 +203,7 @@ public class BuildButton : MonoBehaviour
         if (!canBuild)
         {
             timeText.transform.parent.gameObject.SetActive(true);
-            if (building.costType2 == ResConfig.BasicType.Null)
+            if (building.costType2 == ResConfig.BasicType.Tech)
             {
                 // Time to afford is the shortfall divided by the production rate.
                 timeText.text = SFloat.GetTimer(ResManager.generateBasicRes[building.costType1],
@@ -315,7 +316,7 @@ public class BuildButton : MonoBehaviour
         if (canBuild)
         {
             ResManager.ReduceBasicRes(building.costType1, building.GetBuildCost1());
-            if (building.costType2 != ResConfig.BasicType.Null)
+            if (building.costType2 != ResConfig.BasicType.Tech)
             {
                 ResManager.ReduceBasicRes(building.costType2, building.GetBuildCost2());
             }
@@ -329,7 +330,7 @@ public class BuildButton : MonoBehaviour
                       + DigitsConfig.Instance.ShowSFloat(building.GetBuildCost1())
                       + ResConfig.Instance.basicResDict[building.costType1].basicResName + ", 而你只有"
                       + DigitsConfig.Instance.ShowSFloat(ResManager.basicRes[building.costType1]));
-            if (building.costType2 != ResConfig.BasicType.Null)
+            if (building.costType2 != ResConfig.BasicType.Tech)
             {
                 Debug.Log("以及需要" + DigitsConfig.Instance.ShowSFloat(building.GetBuildCost2())
                           + ResConfig.Instance.basicResDict[building.costType2].basicResName +

@@ -89,9 +89,9 @@ public static class Scene
         };
         resConfig.resList = new[]
         {
-            Res(resConfig.transform, ResConfig.Type.Wheat, "小麦", ResConfig.BasicType.Food, 2),
-            Res(resConfig.transform, ResConfig.Type.Bread, "面包", ResConfig.BasicType.Make, 3),
-            Res(resConfig.transform, ResConfig.Type.Flower, "花", ResConfig.BasicType.Mana, 4)
+            Res(resConfig.transform, ResConfig.Type.Wheat, "小麦", "食物", ResConfig.BasicType.Food, 2),
+            Res(resConfig.transform, ResConfig.Type.Bread, "面包", "材料", ResConfig.BasicType.Make, 3),
+            Res(resConfig.transform, ResConfig.Type.Flower, "花", "魔力", ResConfig.BasicType.Mana, 4)
         };
     }
 
@@ -132,7 +132,7 @@ public static class Scene
         Badge(sideBar.helpButton, RedPoint.RedPointType.Help);
         OfflineRewardTest timeTravel = Add<OfflineRewardTest>("TimeTravelButton", canvas);
         timeTravel.gameObject.AddComponent<Button>();
-        timeTravel.time = 3600;
+        timeTravel.time = 36000;
         timeTravel.tech = "10";
 
         BuildMessageWindow(canvas);
@@ -170,6 +170,7 @@ public static class Scene
         setting.secondConfirmWindow = Go("secondConfirmWindow", setting.transform);
         setting.secondClearButton = Add<Button>("secondClearButton", setting.secondConfirmWindow.transform);
         setting.secondCancelButton = Add<Button>("secondCancelButton", setting.secondConfirmWindow.transform);
+        setting.secondConfirmWindow.SetActive(false);
         Fill(setting, "safeZoneBottom").flexibleHeight.value = 1;
         GameObject help = Go("HelpWindow", canvas);
         Add<Text>("helpText", help.transform).text = "点击地块购买土地，在土地上建造生产建筑，用兵营训练小队击败敌人，回溯换取科技点。";
@@ -284,17 +285,17 @@ public static class Scene
         Tile(tiles, 0, 3, false, g[2]);
         Tile(tiles, 1, 0, false, g[0]);
         Relic(Tile(tiles, 1, 1, false, g[4]), flowers);
-        Enemies(Tile(tiles, 1, 2, false, g[0]), false, 100, 50, 20, Enemy(1, "哥布林", UnitConfig.Type.Mobu, 6, 1, 1, 0.5f, "怒吼"));
+        Enemies(Tile(tiles, 1, 2, false, g[0]), false, 150, 80, 30, Enemy(1, "哥布林", UnitConfig.Type.Mobu, 5, 1, 1, 0.5f, "怒吼"),
+            Enemy(2, "爆破鬼", UnitConfig.Type.Explode, 3, 2, 1, 0.4f, "自爆"));
         Tile(tiles, 1, 3, false, g[3]);
-        Enemies(Tile(tiles, 2, 0, false, g[1]), false, 150, 80, 30, Enemy(2, "哥布林", UnitConfig.Type.Mobu, 5, 1, 1, 0.5f, "怒吼"),
-            Enemy(3, "爆破鬼", UnitConfig.Type.Explode, 3, 2, 1, 0.4f, "自爆"));
-        Tile(tiles, 2, 1, false, g[0], g[4]);
+        Tile(tiles, 2, 0, false, g[0]);
+        Enemies(Tile(tiles, 2, 1, false, g[0]), true, 500, 200, 100, Enemy(3, "魔王", UnitConfig.Type.Boss, 5, 3, 1.5f, 0.8f, "魔王之怒"));
         Tile(tiles, 2, 2, false, g[3], g[0]);
         Tile(tiles, 2, 3, false, g[0]);
-        Tile(tiles, 3, 0, false, g[0]);
+        Enemies(Tile(tiles, 3, 0, false, g[1]), false, 100, 50, 20, Enemy(4, "哥布林", UnitConfig.Type.Mobu, 6, 1, 1, 0.5f, "怒吼"));
         Tile(tiles, 3, 1, false, g[2]);
         Tile(tiles, 3, 2, false, g[4]);
-        Enemies(Tile(tiles, 3, 3, false, g[0]), true, 500, 200, 100, Enemy(4, "魔王", UnitConfig.Type.Boss, 5, 1.5f, 1.5f, 0.8f, "魔王之怒"));
+        Tile(tiles, 3, 3, false, g[0], g[4]);
         return map;
     }
 
@@ -346,7 +347,10 @@ public static class Scene
         tile.lvBar = Go("lvBar", tile.transform);
         tile.lvText = Add<Text>("lvText", tile.lvBar.transform);
         tile.isPurchased = bought;
-        return Fill(tile);
+        Fill(tile);
+        tile.buffMark.gameObject.SetActive(false);
+        tile.upgradeMark.gameObject.SetActive(false);
+        return tile;
     }
 
     private static void Relic(Tile tile, GameObject building)
@@ -467,12 +471,12 @@ public static class Scene
         return res.gameObject;
     }
 
-    private static GameObject Res(Transform parent, ResConfig.Type type, string name, ResConfig.BasicType basicType, int seed)
+    private static GameObject Res(Transform parent, ResConfig.Type type, string name, string basicName, ResConfig.BasicType basicType, int seed)
     {
         Res res = Add<Res>(type.ToString(), parent);
         res.type = type;
         res.resName = name;
-        res.desc = name + "可以转化为" + basicType;
+        res.desc = name + "可以转化为" + basicName;
         res.basicType = basicType;
         res.seed = seed;
         res.spriteImage = new Sprite(type.ToString());

@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Globalization;
 using System.IO;
 using System.Net.Http;
 using System.Text.Json;
@@ -23,12 +22,6 @@ namespace UnityEngine
             this.y = y;
         }
 
-        public static Vector2 zero => new Vector2(0, 0);
-
-        public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
-
-        public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-
         public static float Distance(Vector2 a, Vector2 b)
         {
             return (float)Math.Sqrt((a.x - b.x) * (a.x - b.x) + (a.y - b.y) * (a.y - b.y));
@@ -37,8 +30,6 @@ namespace UnityEngine
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
 
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
-
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:0.##}, {1:0.##})", x, y);
     }
 
     public struct Vector3
@@ -54,17 +45,11 @@ namespace UnityEngine
             this.z = z;
         }
 
-        public Vector3(float x, float y) : this(x, y, 0)
-        {
-        }
-
         public static Vector3 zero => new Vector3(0, 0, 0);
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:0.##}, {1:0.##}, {2:0.##})", x, y, z);
     }
 
     /// <summary>
@@ -125,8 +110,6 @@ namespace UnityEngine
         /// An int from min up to, but not including, max.
         /// </summary>
         public static int Range(int min, int max) => max <= min ? min : Generator.Next(min, max);
-
-        public static float Range(float min, float max) => min + (float)Generator.NextDouble() * (max - min);
     }
 
     /// <summary>
@@ -185,8 +168,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
-
         public Vector2 position { get; set; }
 
         public TouchPhase phase { get; set; }
@@ -244,9 +225,7 @@ namespace UnityEngine
 
         public static bool HasKey(string key) => Read().ContainsKey(key);
 
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-
-        public static float GetFloat(string key, float defaultValue) => Read().TryGetValue(key, out float value) ? value : defaultValue;
+        public static float GetFloat(string key) => Read().TryGetValue(key, out float value) ? value : 0f;
 
         public static void SetFloat(string key, float value)
         {

@@ -111,8 +111,6 @@ namespace UnityEngine
                         return Time.time >= _resumeTime;
                     case WWW www:
                         return www.isDone;
-                    case Coroutine other:
-                        return other.done;
                     default:
                         return true;
                 }

@@ -14,11 +14,7 @@ namespace UnityEngine
         [SerializeField] private Vector3 m_LocalScale = new Vector3(1, 1, 1);
         [SerializeField] private Quaternion m_Rotation = Quaternion.identity;
 
-        public Transform parent
-        {
-            get { return _parent; }
-            set { SetParent(value); }
-        }
+        public Transform parent => _parent;
 
         public int childCount => children.Count;
 

@@ -61,7 +61,7 @@ public static class Scene
         buildingConfig.towerBg = new Sprite("towerBg");
         Add<UnitConfig>("UnitConfig", configs).UnitList = new[] { barrackPart.unitGo };
         MapConfig mapConfig = Add<MapConfig>("MapConfig", configs);
-        mapConfig.maps = new[] { Map1(mapConfig.transform, grounds, farm, typeTower, flowers), Map2(mapConfig.transform, grounds, farm, tagTower) };
+        mapConfig.maps = new[] { Map1(mapConfig.transform, grounds, typeTower, flowers), Map2(mapConfig.transform, grounds, farm, tagTower) };
         TechConfig techConfig = Add<TechConfig>("TechConfig", configs);
         techConfig.techMul = 1;
         techConfig.techList = new[]
@@ -275,7 +275,7 @@ public static class Scene
         Fill(mapWindow);
     }
 
-    private static Map Map1(Transform parent, GameObject[] g, GameObject farm, GameObject tower, GameObject flowers)
+    private static Map Map1(Transform parent, GameObject[] g, GameObject tower, GameObject flowers)
     {
         Map map = MapObject(parent, 1, "翠绿平原", "一片开阔的平原，适合耕种。", 1, 6, 10);
         Transform tiles = map.mapGo.transform;

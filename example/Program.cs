@@ -226,17 +226,17 @@ public static class Program
 
     private static void Walk(Transform parent, string prefix, string path, bool descendants, List<KeyValuePair<string, GameObject>> found)
     {
+        Dictionary<string, int> total = new Dictionary<string, int>();
+        foreach (Transform child in parent)
+        {
+            total[child.name] = total.TryGetValue(child.name, out int count) ? count + 1 : 1;
+        }
         Dictionary<string, int> seen = new Dictionary<string, int>();
         foreach (Transform child in parent)
         {
             string name = child.name;
             seen[name] = seen.TryGetValue(name, out int count) ? count + 1 : 1;
-            int same = 0;
-            foreach (Transform other in parent)
-            {
-                same += other.name == name ? 1 : 0;
-            }
-            string full = prefix + "/" + (same > 1 ? name + "#" + seen[name] : name);
+            string full = prefix + "/" + (total[name] > 1 ? name + "#" + seen[name] : name);
             if (!child.gameObject.activeSelf)
             {
                 continue;

@@ -97,13 +97,10 @@ namespace UnityEngine
         {
             foreach (GameObject root in Runtime.roots.ToArray())
             {
-                if (root.activeSelf && root)
+                T found = root.GetComponentInChildren<T>();
+                if (found != null)
                 {
-                    T found = root.FindInChildren<T>(false);
-                    if (found != null)
-                    {
-                        return found;
-                    }
+                    return found;
                 }
             }
             return null;
@@ -189,15 +186,20 @@ namespace UnityEngine
             return default(T);
         }
 
+        /// <summary>
+        /// The first in depth-first order, on an active object.
+        /// </summary>
         public T GetComponentInChildren<T>()
         {
-            return FindInChildren<T>(false);
+            List<T> list = new List<T>();
+            CollectInChildren(list, true);
+            return list.Count > 0 ? list[0] : default(T);
         }
 
         public T[] GetComponentsInChildren<T>()
         {
             List<T> list = new List<T>();
-            CollectInChildren(list);
+            CollectInChildren(list, false);
             return list.ToArray();
         }
 
@@ -217,29 +219,10 @@ namespace UnityEngine
             return default(T);
         }
 
-        internal T FindInChildren<T>(bool includeInactive)
-        {
-            if (!includeInactive && !activeInHierarchy)
-            {
-                return default(T);
-            }
-            T own = GetComponent<T>();
-            if (own != null)
-            {
-                return own;
-            }
-            foreach (Transform child in _transform.children.ToArray())
-            {
-                T found = child.gameObject.FindInChildren<T>(includeInactive);
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-            return default(T);
-        }
-
-        private void CollectInChildren<T>(List<T> list)
+        /// <summary>
+        /// Components of active objects in depth-first order; with firstOnly it stops at the first.
+        /// </summary>
+        private void CollectInChildren<T>(List<T> list, bool firstOnly)
         {
             if (!activeInHierarchy)
             {
@@ -250,11 +233,19 @@ namespace UnityEngine
                 if (c is T t && c)
                 {
                     list.Add(t);
+                    if (firstOnly)
+                    {
+                        return;
+                    }
                 }
             }
             foreach (Transform child in _transform.children.ToArray())
             {
-                child.gameObject.CollectInChildren(list);
+                if (firstOnly && list.Count > 0)
+                {
+                    return;
+                }
+                child.gameObject.CollectInChildren(list, firstOnly);
             }
         }
     }

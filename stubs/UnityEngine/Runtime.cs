@@ -342,31 +342,16 @@ namespace UnityEngine
             behaviours.RemoveAll(b => b.destroyed);
         }
 
+        /// <summary>
+        /// The scripts destroy GameObjects only: OnDisable through the subtree, then OnDestroy, and
+        /// the object leaves its parent.
+        /// </summary>
         internal static void DestroyNow(Object obj)
         {
-            if (obj is GameObject go)
-            {
-                DisableTree(go);
-                DestroyTree(go);
-                go.transform.SetParentWithoutNotify(null);
-            }
-            else if (obj is Component c)
-            {
-                if (c is MonoBehaviour b)
-                {
-                    Disable(b);
-                    if (b.awoken)
-                    {
-                        Call(b, "OnDestroy");
-                    }
-                }
-                c.gameObject.components.Remove(c);
-                c.destroyed = true;
-            }
-            else
-            {
-                obj.destroyed = true;
-            }
+            GameObject go = (GameObject)obj;
+            DisableTree(go);
+            DestroyTree(go);
+            go.transform.SetParentWithoutNotify(null);
         }
 
         private static void DisableTree(GameObject go)

@@ -3,8 +3,8 @@ using UnityEngine;
 using Utils;
 
 /// <summary>
-/// The enemies on a tile: up to 8 squads (its children, empty slots null), the reward for beating
-/// them, and whether they are dead. A boss's death clears the map.
+/// The enemies on a tile: up to 8 squads (set by the prefab, empty slots null), the reward for
+/// beating them, and whether they are dead. A boss's death clears the map.
 /// </summary>
 public class EnemyGroup : MonoBehaviour
 {
@@ -15,28 +15,6 @@ public class EnemyGroup : MonoBehaviour
     [Header("奖励")] public SFloat rewardFood;
     public SFloat rewardMake;
     public SFloat rewardMana;
-
-    private void Awake()
-    {
-        // Fills the slots from the direct children unless the prefab already set them.
-        foreach (var unit in units)
-        {
-            if (unit)
-            {
-                return;
-            }
-        }
-
-        int order = 0;
-        foreach (Transform child in transform)
-        {
-            Unit unit = child.GetComponent<Unit>();
-            if (unit && order < units.Length)
-            {
-                units[order++] = unit;
-            }
-        }
-    }
 
     public void Dead()
     {
@@ -49,10 +27,13 @@ public class EnemyGroup : MonoBehaviour
     }
 
     /// <summary>
-    /// Shown while alive, hidden when dead.
+    /// Hides a dead group; a living one keeps the visibility its tile gave it.
     /// </summary>
     public void UpdateUi()
     {
-        gameObject.SetActive(!isDead);
+        if (isDead)
+        {
+            gameObject.SetActive(false);
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using Config;
 using Manager;
 using UnityEngine;
@@ -22,7 +23,10 @@ public class Ground : MonoBehaviour
         Map map = MapManager.Instance.GetCurrentMap();
         int total = TileManager.Instance.tileList.Length;
         SFloat cost = new SFloat(map.tileCostSeed);
-        for (int i = 0; i < TileManager.Instance.purchasedGround; i++)
+        // Counts isPurchased, set at the start of a purchase, not purchasedGround, which grows
+        // only when the purchase's animation ends.
+        int bought = TileManager.Instance.tileList.Cast<Tile>().Count(tile => tile.isPurchased);
+        for (int i = 0; i < bought; i++)
         {
             if (i < map.tilePriorNumber)
                 cost *= map.tilePriorMul;

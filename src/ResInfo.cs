@@ -82,13 +82,15 @@ public class ResInfo : MonoBehaviour
         // Shows the building name with the number of that building currently placed.
         buildText.text = building.buildingName + "（" + TileManager.Instance.buildings[buildingType] + ")";
 
-        outputText.text = "+ " + DigitsConfig.Instance.ShowSFloat(ResManager.generateRes[type]) + "/s";
+        // generateRes holds only the surplus that isn't delivered, so made adds usingRes back.
+        SFloat made = ResManager.generateRes[type] + ResManager.usingRes[type];
+        outputText.text = "+ " + DigitsConfig.Instance.ShowSFloat(made) + "/s";
         inputText.text = "- " + DigitsConfig.Instance.ShowSFloat(ResManager.usingRes[type]) + "/s";
         resRateText.text = "x" + DigitsConfig.Instance.ShowSFloat(new SFloat(res.seed));
-        // Net rate is (generated - used) times seed. Example: 5/s made, 2/s used, seed 3 gives
+        // Net rate is (made - used) times seed. Example: 5/s made, 2/s used, seed 3 gives
         // 9/s.
         earnText.text = DigitsConfig.Instance.ShowSFloat(
-                            (ResManager.generateRes[type]
+                            (made
                              - ResManager.usingRes[type]) * res.seed) + "/s";
 
         // The basic-resource icon comes from the building's output type, not from this entry's own

@@ -113,6 +113,7 @@ public class TechWindow : MonoBehaviour
         Init(TechConfig.Tag.Make, makeList);
         Init(TechConfig.Tag.Mana, manaList);
         Init(TechConfig.Tag.Unit, unitList);
+        Init(TechConfig.Tag.Spec, specList);
     }
 
     /// <summary>

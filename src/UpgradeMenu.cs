@@ -4,7 +4,7 @@ using Config;
 
 /// <summary>
 /// Pairs a mode switch with mainButton. The number of levels is recomputed whenever the building is
-/// set or the mode changes, then pushed to mainButton.
+/// set, the mode changes or an upgrade is done, then pushed to mainButton.
 /// </summary>
 public class UpgradeMenu : MonoBehaviour
 {
@@ -36,6 +36,7 @@ public class UpgradeMenu : MonoBehaviour
 
         currentUpgradeLv = 1;
         changeButton.onClick.AddListener(ChangeUpgradeMode);
+        UpgradeButton.OnUpgraded += () => SetBuilding(building);
 
     }
 

@@ -139,7 +139,7 @@ public static class Program
     }
 
     /// <summary>
-    /// Taps a Button, or turns on a Toggle (its siblings' toggles off, as a toggle group does).
+    /// Taps a Button, or turns on a Toggle.
     /// </summary>
     private static void Tap(string path)
     {
@@ -160,16 +160,8 @@ public static class Program
             {
                 button.onClick.Invoke();
             }
-            else if (selectable is Toggle toggle && !toggle.isOn)
+            else if (selectable is Toggle toggle)
             {
-                foreach (Transform sibling in target.transform.parent)
-                {
-                    Toggle other = sibling.GetComponent<Toggle>();
-                    if (other != null && other != toggle)
-                    {
-                        other.isOn = false;
-                    }
-                }
                 toggle.isOn = true;
             }
         }

@@ -121,10 +121,8 @@ public static class Scene
         LayoutElement safeZoneTop = Add<LayoutElement>("SafeZoneTop", canvas);
         TopBar topBar = Add<TopBar>("TopBar", canvas);
         ScrollRect mapView = Add<ScrollRect>("MapView", canvas);
-        Transform mapContent = Go("MapContent", Go("Viewport", mapView.transform).transform).transform;
-        mapView.content = (RectTransform)mapContent;
         mapView.gameObject.AddComponent<MapScale>().scrollRect = mapView;
-        _mapManager.mapContent = mapContent;
+        _mapManager.mapContent = Go("Viewport", mapView.transform).transform;
         SideButtonBar sideBar = Fill(Add<SideButtonBar>("SideButtonBar", canvas), "techWindow", "resetWindow", "settingWindow", "helpWindow");
         Badge(sideBar.techButton, RedPoint.RedPointType.Tech);
         Badge(sideBar.resetButton, RedPoint.RedPointType.Reset);
@@ -142,6 +140,7 @@ public static class Scene
 
         ResListInfo resList = Window<ResListInfo>("ResListWindow", canvas);
         resList.gameObject.SetActive(false);
+        Tabs(resList.foodToggle, resList.makeToggle, resList.manaToggle, resList.unitToggle);
         resList.foodToggle.SetIsOnWithoutNotify(true);
         ResRow(resList.foodList.transform, ResConfig.Type.Wheat, ResConfig.BasicType.Food, BuildingConfig.Type.Wheat);
         ResRow(resList.makeList.transform, ResConfig.Type.Bread, ResConfig.BasicType.Make, BuildingConfig.Type.Bread);
@@ -163,7 +162,9 @@ public static class Scene
             Set(techWindow, tag + "ScrollView", scrollView);
             Set(techWindow, tag + "List", Go(tag + "List", scrollView.transform));
         }
-        Fill(techWindow).foodToggle.SetIsOnWithoutNotify(true);
+        Fill(techWindow);
+        Tabs(techWindow.foodToggle, techWindow.makeToggle, techWindow.manaToggle, techWindow.unitToggle, techWindow.specToggle);
+        techWindow.foodToggle.SetIsOnWithoutNotify(true);
 
         SettingWindow setting = Add<SettingWindow>("SettingWindow", canvas);
         setting.safeZoneTop = safeZoneTop;
@@ -203,7 +204,9 @@ public static class Scene
         message.groundMenu = Fill(Add<GroundMenu>("groundMenu", message.transform)).gameObject;
 
         BuildMenu buildMenu = Add<BuildMenu>("buildMenu", message.transform);
-        Fill(buildMenu, "buildButtonGo").allToggle.SetIsOnWithoutNotify(true);
+        Fill(buildMenu, "buildButtonGo");
+        Tabs(buildMenu.allToggle, buildMenu.foodToggle, buildMenu.makeToggle, buildMenu.manaToggle, buildMenu.unitToggle, buildMenu.specialToggle);
+        buildMenu.allToggle.SetIsOnWithoutNotify(true);
         buildMenu.buildingContent = Go("buildingContent", buildMenu.transform).transform;
         BuildButton buildButton = Add<BuildButton>("BuildButton", _prefabs);
         buildButton.gameObject.AddComponent<Button>();
@@ -222,8 +225,14 @@ public static class Scene
 
         BuildingMenu buildingMenu = Add<BuildingMenu>("buildingMenu", message.transform);
         UpgradeMenu upgradeMenu = Add<UpgradeMenu>("upgradeMenu", buildingMenu.transform);
-        upgradeMenu.mainButton = Fill(Add<UpgradeButton>("upgradeButton", upgradeMenu.transform));
-        upgradeMenu.mainButton.gameObject.AddComponent<Button>();
+        UpgradeButton upgradeButton = Add<UpgradeButton>("upgradeButton", upgradeMenu.transform);
+        upgradeButton.gameObject.AddComponent<Button>();
+        upgradeButton.cost2Text = Add<Text>("cost2Text", upgradeButton.transform);
+        upgradeButton.cost2Icon = Add<Image>("cost2Icon", upgradeButton.cost2Text.transform);
+        upgradeButton.outputResArea = Go("outputResArea", upgradeButton.transform);
+        upgradeButton.outputIcon = Add<Image>("outputIcon", upgradeButton.outputResArea.transform);
+        upgradeButton.upgradeSpeed = Add<Text>("upgradeSpeed", upgradeButton.outputResArea.transform);
+        upgradeMenu.mainButton = Fill(upgradeButton);
         Add<Text>("modeText", Fill(upgradeMenu).changeButton.transform);
         buildingMenu.upgradeMenu = upgradeMenu;
         message.buildingMenu = Fill(buildingMenu).gameObject;
@@ -459,6 +468,9 @@ public static class Scene
         tech.button = Add<Button>("button", tech.transform);
         tech.buttonCostText = Add<Text>("buttonCostText", tech.button.transform);
         tech.buttonUpgradeText = Add<Text>("buttonUpgradeText", tech.button.transform);
+        tech.dataArea = Go("dataArea", tech.transform);
+        tech.nowValueText = Add<Text>("nowValueText", tech.dataArea.transform);
+        tech.nextValueText = Add<Text>("nextValueText", tech.dataArea.transform);
         return Fill(tech).gameObject;
     }
 
@@ -503,6 +515,18 @@ public static class Scene
         Button button = Add<Button>(buttonName, topBar.transform);
         Wire(button, open);
         return Add<Text>(textName, button.transform);
+    }
+
+    /// <summary>
+    /// A row of tabs: one ToggleGroup, on the toggles' parent.
+    /// </summary>
+    private static void Tabs(params Toggle[] toggles)
+    {
+        ToggleGroup group = toggles[0].transform.parent.gameObject.AddComponent<ToggleGroup>();
+        foreach (Toggle toggle in toggles)
+        {
+            toggle.group = group;
+        }
     }
 
     private static GameObject[] Slots(Transform parent, string name, UnityAction<GameObject> make)

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.UI and UnityEngine.EventSystems: the widgets' state and events, with no
 // drawing and no layout.
+using System.Collections.Generic;
 using UnityEngine.Events;
 
 namespace UnityEngine.EventSystems
@@ -61,33 +62,78 @@ namespace UnityEngine.UI
     }
 
     /// <summary>
-    /// Setting isOn to a new value raises onValueChanged; SetIsOnWithoutNotify doesn't.
+    /// Setting isOn to a new value raises onValueChanged; SetIsOnWithoutNotify doesn't. Switching
+    /// on a toggle of a group first switches the group's others off, silently when it is silent.
     /// </summary>
     public class Toggle : Selectable
     {
         [SerializeField] private bool m_IsOn;
+        private ToggleGroup m_Group;
         private readonly UnityEvent<bool> m_OnValueChanged = new UnityEvent<bool>();
 
         public UnityEvent<bool> onValueChanged => m_OnValueChanged;
+
+        public ToggleGroup group
+        {
+            set
+            {
+                m_Group = value;
+                value.toggles.Add(this);
+            }
+        }
 
         public bool isOn
         {
             get { return m_IsOn; }
             set
             {
-                if (m_IsOn == value)
+                if (Set(value, true))
                 {
-                    return;
+                    m_OnValueChanged.Invoke(value);
                 }
-                m_IsOn = value;
-                m_OnValueChanged.Invoke(value);
             }
         }
 
         public void SetIsOnWithoutNotify(bool value)
         {
-            m_IsOn = value;
+            Set(value, false);
         }
+
+        private bool Set(bool value, bool notify)
+        {
+            if (m_IsOn == value)
+            {
+                return false;
+            }
+            m_IsOn = value;
+            if (value && m_Group != null)
+            {
+                foreach (Toggle other in m_Group.toggles)
+                {
+                    if (other == this)
+                    {
+                        continue;
+                    }
+                    if (notify)
+                    {
+                        other.isOn = false;
+                    }
+                    else
+                    {
+                        other.SetIsOnWithoutNotify(false);
+                    }
+                }
+            }
+            return true;
+        }
+    }
+
+    /// <summary>
+    /// The toggles that leave exactly one of them on.
+    /// </summary>
+    public class ToggleGroup : UIBehaviour
+    {
+        internal readonly List<Toggle> toggles = new List<Toggle>();
     }
 
     /// <summary>

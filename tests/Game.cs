@@ -2,8 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Tests
@@ -21,6 +24,32 @@ namespace Tests
             AppDomain.CurrentDomain.ProcessExit += (sender, e) => server.Kill();
             return server.StandardOutput.ReadLine();
         });
+
+        /// <summary>
+        /// A time server of the test's own that always answers the same moment.
+        /// </summary>
+        public static string FixedTimeServer(DateTime time)
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            byte[] answer = Encoding.UTF8.GetBytes("HTTP/1.1 200 OK\r\nConnection: close\r\n\r\n{\"api\":\"mtop.common.getTimestamp\",\"v\":\"*\","
+                + "\"ret\":[\"SUCCESS::接口调用成功\"],\"data\":{\"t\":\"" + new DateTimeOffset(time).ToUnixTimeMilliseconds() + "\"}}");
+            Task.Run(() =>
+            {
+                while (true)
+                {
+                    using (TcpClient client = listener.AcceptTcpClient())
+                    {
+                        StreamReader request = new StreamReader(client.GetStream());
+                        while (!string.IsNullOrEmpty(request.ReadLine()))
+                        {
+                        }
+                        client.GetStream().Write(answer);
+                    }
+                }
+            });
+            return "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
+        }
 
         public static string NewSave()
         {

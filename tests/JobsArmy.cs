@@ -8,8 +8,9 @@ namespace Tests
         [Fact]
         public void BarrackTrainsASquadShownInRowsAndDetails()
         {
-            string output = Run(NewSave(), Play.Steps(Play.Barrack, "wait 4", "show TopBar/unitButton", "tap TopBar/unitButton",
-                "show unitList", "tap UnitRow0", "show UnitInfo", "tap UnitInfo/button", "tap Tile_2_0", "show buildingMenu/trainText"));
+            // The first man comes on the third tick after the barrack is built.
+            string output = Run(NewSave(), Play.Steps(Play.Barrack, "wait 2", "show TopBar/unitButton", "tap TopBar/unitButton",
+                "show unitList", "tap UnitRow0", "show UnitInfo", "tap UnitInfo/button", "tap Tile_2_0", "show buildingMenu"));
             Assert.Contains("unitTeam \"1小队\"", After(output, "show TopBar/unitButton"));
             Assert.Matches("unitMan \"[1-9] / 10\"", After(output, "show TopBar/unitButton"));
             string rows = After(output, "show unitList");
@@ -20,19 +21,22 @@ namespace Tests
             Assert.Contains("atkTypeText \"物理\"", details);
             Assert.Contains("aktText \"30\"", details);
             Assert.Contains("cdText \"冷却: 2回合\"", details);
-            Assert.Contains("trainText \"训练速度 × 1\"", After(output, "show buildingMenu/trainText"));
+            string menu = After(output, "show buildingMenu");
+            Assert.Contains("trainText \"训练速度 × 1\"", menu);
+            Assert.DoesNotContain("upgradeSpeed", menu);
         }
 
         [Fact]
         public void BattlesAreLostWonRewardedAndTheBossClearsTheMap()
         {
-            string output = Run(NewSave(), Play.Steps(Play.Barrack, "tap Tile_2_1", "show BattleInfo", "tap BattleInfo/cancelButton",
-                "wait 4", "tap Tile_2_1", "tap startBattleButton", "wait 4", "show BattleWindow", "tap quitButton", Play.Travel,
-                "tap Tile_3_0", "tap startBattleButton", "wait 5", "show BattleWindow", "show BattleRewardWindow", "show manaButton",
-                "tap BattleRewardWindow/okButton", "show manaButton", "tap quitButton", "tap Tile_2_1", "tap startBattleButton", "wait 5",
-                "tap BattleRewardWindow/okButton", "tap quitButton", "show HintWindow", "tap HintWindow/closeButton",
-                Play.Buy("Tile_3_0"), Play.Buy("Tile_0_1"), Play.Buy("Tile_1_1"), "tap SideButtonBar/resetButton",
-                "tap ResetWindow/changeMapButton", "show MapWindow"));
+            // A battle step a second: three to lose, four to win.
+            string output = Run(NewSave(), Play.Steps(Play.Bakery, Play.Travel, Play.Buy("Tile_2_0"), "tap Tile_2_1", "show BattleInfo",
+                "tap BattleInfo/cancelButton", Play.Build("Tile_2_0", 4), "wait 2", "tap Tile_2_1", "tap startBattleButton", "wait 5",
+                "show BattleWindow", "tap quitButton", Play.Travel, "tap Tile_3_0", "tap startBattleButton", "wait 6", "show BattleWindow",
+                "show BattleRewardWindow", "show manaButton", "tap BattleRewardWindow/okButton", "show manaButton", "tap quitButton",
+                "tap Tile_2_1", "tap startBattleButton", "wait 6", "tap BattleRewardWindow/okButton", "tap quitButton", "show HintWindow",
+                "tap HintWindow/closeButton", Play.Buy("Tile_3_0"), Play.Buy("Tile_0_1"), Play.Buy("Tile_1_1"),
+                "tap SideButtonBar/resetButton", "tap ResetWindow/changeMapButton", "show MapWindow"));
             Assert.Contains("startBattleButton [button, disabled]", After(output, "show BattleInfo"));
             Assert.Contains("startButtonText \"战士数量不足\"", After(output, "show BattleInfo"));
             string lost = After(output, "show BattleWindow");

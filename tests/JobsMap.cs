@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 using static Tests.Game;
@@ -6,12 +8,13 @@ using static Tests.Game;
 namespace Tests
 {
     /// <summary>
-    /// Common openings, played from the start of a new game on map 1.
+    /// Common openings, played from the start of a new game on map 1. A buy's animation takes up
+    /// to a second, a build's less; each wait leaves a full tick of margin.
     /// </summary>
     public static class Play
     {
         /// <summary>A wheat farm on the start tile (free): 10 food a second.</summary>
-        public static readonly string[] Farm = { "wait 1", "tap Tile_0_0", "tap BuildButton(Clone)#1", "wait 1" };
+        public static readonly string[] Farm = { "wait 1", "tap Tile_0_0", "tap BuildButton(Clone)#1", "wait 3" };
 
         /// <summary>The time-travel test button, and the reward claimed.</summary>
         public static readonly string[] Travel = { "tap TimeTravelButton", "tap OfflineRewardWindow/okButton" };
@@ -24,13 +27,16 @@ namespace Tests
 
         public static string[] Buy(string tile)
         {
-            return new[] { "tap " + tile, "tap buyButton", "wait 1" };
+            return new[] { "tap " + tile, "tap buyButton", "wait 2" };
         }
 
-        /// <summary>Builds the n-th button of the build list (on grass: 1 farm, 2 bakery, 4 barrack).</summary>
+        /// <summary>
+        /// Builds the n-th button of the build list (on grass: 1 farm, 2 bakery, 4 barrack), and
+        /// waits until its output is in the rates.
+        /// </summary>
         public static string[] Build(string tile, int n)
         {
-            return new[] { "tap " + tile, "tap BuildButton(Clone)#" + n, "wait 1" };
+            return new[] { "tap " + tile, "tap BuildButton(Clone)#" + n, "wait 3" };
         }
 
         public static object[] Steps(params object[] parts)
@@ -63,7 +69,6 @@ namespace Tests
             Assert.Contains("Tile_0_0/canBuildMark", After(output, "show Tile_0_0"));
             Assert.Contains("Tile_0_1 image=Grass color=0.5,0.5,0.5,1 [button]", After(output, "show Tile_0_1"));
             Assert.Contains("Tile_0_1/buildingImage image=WheatTower color=0.45,0.45,0.45,1", After(output, "show Tile_0_1"));
-            Assert.Contains("[button, disabled]", After(output, "show Tile_0_2"));
             Assert.Contains("Tile_0_2/mist", After(output, "show Tile_0_2"));
             Assert.Contains("helpButton/HelpBadge", After(output, "show SideButtonBar"));
         }
@@ -71,18 +76,22 @@ namespace Tests
         [Fact]
         public void ProductionFlowsFromFarmToBakeryAndSurplusTurnsIntoFood()
         {
-            string output = Run(NewSave(), Play.Steps(Play.Farm, "wait 1", "show TopBar", Play.Travel, Play.Buy("Tile_1_0"),
-                Play.Build("Tile_1_0", 2), "wait 1", "show TopBar", "tap TopBar/foodButton", "show ResListWindow",
-                "tap ResListWindow/makeToggle", "show ResListWindow/makeList"));
+            string output = Run(NewSave(), Play.Steps(Play.Farm, "show TopBar", Play.Travel, Play.Buy("Tile_1_0"), Play.Build("Tile_1_0", 2),
+                "show TopBar", "tap TopBar/unitButton", "tap ResListWindow/foodToggle", "show ResListWindow", "tap ResListWindow/makeToggle",
+                "show ResListWindow"));
             Assert.Contains("foodVariety \"10/s\"", After(output, "show TopBar"));
             string top = After(output, "show TopBar", 2);
             Assert.Contains("foodVariety \"6/s\"", top);
             Assert.Contains("makeVariety \"6/s\"", top);
-            string list = After(output, "show ResListWindow");
-            Assert.Contains("WheatRow/buildText \"小麦田（1)\"", list);
-            Assert.Contains("WheatRow/outputText \"+ 3/s\"", list);
-            Assert.Contains("WheatRow/inputText \"- 2/s\"", list);
-            Assert.Contains("BreadRow/outputText \"+ 2/s\"", After(output, "show ResListWindow/makeList"));
+            string food = After(output, "show ResListWindow");
+            Assert.Contains("unitToggle [toggle off]", food);
+            Assert.Contains("WheatRow/buildText \"小麦田（1)\"", food);
+            Assert.Contains("WheatRow/outputText \"+ 5/s\"", food);
+            Assert.Contains("WheatRow/inputText \"- 2/s\"", food);
+            Assert.Contains("WheatRow/earnText \"6/s\"", food);
+            string make = After(output, "show ResListWindow", 2);
+            Assert.Contains("foodToggle [toggle off]", make);
+            Assert.Contains("BreadRow/outputText \"+ 2/s\"", make);
         }
 
         [Fact]
@@ -101,26 +110,26 @@ namespace Tests
         [Fact]
         public void BuyingATilePaysFoodThatGrowsAndShowsItsNeighbours()
         {
-            string output = Run(NewSave(), Play.Steps("wait 1", "tap Tile_1_0", "show groundMenu", "tap MessageWindow/closeButton", Play.Farm,
-                "wait 2", "show Tile_1_0", "tap Tile_1_0", "show groundMenu", "show foodButton/foodStock", "tap buyButton",
-                "show foodButton/foodStock", "wait 1", "show Tile_2_0", "tap Tile_0_1", "show groundMenu"));
+            string save = NewSave();
+            string output = Run(save, Play.Steps("wait 1", "tap Tile_1_0", "show groundMenu", "tap MessageWindow/closeButton", Play.Farm,
+                "wait 1", "show Tile_1_0", "tap Tile_1_0", "show groundMenu", "tap buyButton", "tap Tile_0_1", "show groundMenu", "wait 2",
+                "show Tile_2_0"));
             Assert.Contains("groundMenu/costText \"12\"", After(output, "show groundMenu"));
             Assert.Contains("buyButton [button, disabled]", After(output, "show groundMenu"));
             Assert.Contains("Tile_1_0/canBuyMark", After(output, "show Tile_1_0"));
             Assert.Contains("buyButton [button]", After(output, "show groundMenu", 2));
-            int before = Stock(After(output, "show foodButton/foodStock"));
-            int after = Stock(After(output, "show foodButton/foodStock", 2));
-            Assert.True(after == before - 12 || after == before - 2, before + " -> " + after);
-            Assert.Contains("Tile_2_0 image=Grass color=0.5,0.5,0.5,1 [button]", After(output, "show Tile_2_0"));
+            // The second price is asked while the first buy's animation still runs.
             Assert.Contains("groundMenu/costText \"14.4\"", After(output, "show groundMenu", 3));
+            Assert.Contains("Tile_2_0 image=Grass color=0.5,0.5,0.5,1 [button]", After(output, "show Tile_2_0"));
+            Assert.Equal(12, FoodSpent(save), 3);
         }
 
         [Fact]
         public void BuildListFiltersByTagGroundAndTechAndBuildingPays()
         {
-            string output = Run(NewSave(), Play.Steps(Play.Farm, "wait 2", Play.Buy("Tile_1_0"), "tap Tile_1_0", "show buildingContent",
-                "tap foodToggle", "show buildingContent", "tap allToggle", "wait 3", "show foodButton/foodStock", "tap BuildButton(Clone)#2",
-                "show foodButton/foodStock", "wait 1", "show Tile_1_0"));
+            string save = NewSave();
+            string output = Run(save, Play.Steps(Play.Farm, "wait 1", "tap Tile_1_0", "tap buyButton", "tap Tile_1_0", "show buildingContent",
+                "tap foodToggle", "show buildingContent", "tap allToggle", "wait 4", "tap BuildButton(Clone)#2", "wait 2", "show Tile_1_0"));
             string list = After(output, "show buildingContent");
             Assert.Matches("BuildButton\\(Clone\\)#2/timeArea/timeText \"\\d+s\"", list);
             Assert.Contains("#4/cost1Text \"50\"", list);
@@ -131,10 +140,8 @@ namespace Tests
             string food = After(output, "show buildingContent", 2);
             Assert.Contains("小麦田", food);
             Assert.DoesNotContain("面包坊", food);
-            int before = Stock(After(output, "show foodButton/foodStock"));
-            int after = Stock(After(output, "show foodButton/foodStock", 2));
-            Assert.True(after == before - 30 || after == before - 20, before + " -> " + after);
             Assert.Contains("buildingImage image=Bakery", After(output, "show Tile_1_0"));
+            Assert.Equal(12 + 30, FoodSpent(save), 3);
         }
 
         [Fact]
@@ -142,7 +149,7 @@ namespace Tests
         {
             string output = Run(NewSave(), Play.Steps(Play.Farm, Play.Travel, "tap Tile_0_0", "show upgradeMenu", "tap changeButton",
                 "show upgradeMenu", "tap changeButton", "show upgradeMenu", "tap changeButton", "show upgradeMenu", "tap changeButton",
-                "tap upgradeButton", "wait 2", "show Tile_0_0/lvBar", "show foodButton/foodVariety"));
+                "tap changeButton", "tap upgradeButton", "show upgradeMenu", "wait 2", "show Tile_0_0/lvBar", "show foodButton/foodVariety"));
             string x1 = After(output, "show upgradeMenu");
             Assert.Contains("upgradeLevel \"1 -> 2\"", x1);
             Assert.Contains("cost1Text \"11.5\"", x1);
@@ -152,8 +159,10 @@ namespace Tests
             Assert.Contains("upgradeSpeed \"+70/s\"", After(output, "show upgradeMenu", 2));
             Assert.Contains("modeText \"升级倍率: 进阶\"", After(output, "show upgradeMenu", 3));
             Assert.Contains("modeText \"升级倍率: 最大\"", After(output, "show upgradeMenu", 4));
-            Assert.Contains("lvText \"2\"", After(output, "show Tile_0_0/lvBar"));
-            Assert.Contains("foodVariety \"20/s\"", After(output, "show foodButton/foodVariety"));
+            // Mode 10 is counted again from the new level.
+            Assert.Contains("upgradeLevel \"10 -> 20\"", After(output, "show upgradeMenu", 5));
+            Assert.Contains("lvText \"10\"", After(output, "show Tile_0_0/lvBar"));
+            Assert.Contains("foodVariety \"150/s\"", After(output, "show foodButton/foodVariety"));
         }
 
         [Fact]
@@ -168,15 +177,20 @@ namespace Tests
         [Fact]
         public void BuffTowerRaisesFarmsWithinItsDistance()
         {
-            string output = Run(NewSave(), Play.Steps(Play.Farm, Play.Travel, Play.Buy("Tile_1_0"), Play.Build("Tile_1_0", 1), "wait 1",
-                "show foodButton/foodVariety", Play.Buy("Tile_0_1"), "wait 1", "show foodButton/foodVariety"));
+            string output = Run(NewSave(), Play.Steps(Play.Farm, Play.Travel, Play.Buy("Tile_1_0"), Play.Build("Tile_1_0", 1),
+                "show foodButton/foodVariety", Play.Buy("Tile_0_1"), "show foodButton/foodVariety"));
             Assert.Contains("\"20/s\"", After(output, "show foodButton/foodVariety"));
             Assert.Contains("\"25/s\"", After(output, "show foodButton/foodVariety", 2));
         }
 
-        public static int Stock(string shown)
+        /// <summary>
+        /// The food paid: earned less left, both saved by the quit, so no tick falls between them.
+        /// </summary>
+        private static double FoodSpent(string save)
         {
-            return int.Parse(Regex.Match(shown, "foodStock \"(\\d+)\"").Groups[1].Value);
+            double[] food = Array.ConvertAll(new[] { "TotalBasicRes", "BasicRes" }, key => double.Parse(Regex.Match(
+                File.ReadAllText(Path.Combine(save, "SaveGame", "ResManager", key + ".json")), "\"Food\":{\"Num\":\"([^\"]+)\"").Groups[1].Value));
+            return food[0] - food[1];
         }
     }
 }

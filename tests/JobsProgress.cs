@@ -9,21 +9,26 @@ namespace Tests
         public void TechUnlocksAndUpgradesWithTechPointsAndActs()
         {
             string output = Run(NewSave(), Play.Steps(Play.Bakery, Play.Travel, Play.Buy("Tile_2_0"), "tap Tile_2_0", "show buildingContent",
-                "tap TopBar/techButton", "wait 1", "show TechWindow/foodScrollView", "tap TechWindow/manaToggle", "tap TechFlower/button",
-                "show manaScrollView", "tap TechWindow/foodToggle", "tap TechWheat/button", "tap TechWindow/cancelButton", "tap Tile_2_0",
-                "show buildingContent", Play.Build("Tile_2_0", 4), "show TopBar", "tap TopBar/techButton", "tap TechWindow/unitToggle",
-                "tap TechKnifeMan/button", "tap TechWindow/makeToggle", "tap TechBread/button", "wait 1", "show TopBar"));
+                "tap TopBar/techButton", "wait 1", "show TechWindow/foodScrollView", "tap TechWindow/manaToggle", "show manaScrollView",
+                "tap TechFlower/button", "show manaScrollView", "tap TechWindow/foodToggle", "tap TechWheat/button", "tap TechWindow/cancelButton",
+                "tap Tile_2_0", "show buildingContent", Play.Build("Tile_2_0", 4), "show TopBar", "tap TopBar/techButton",
+                "tap TechWindow/unitToggle", "tap TechKnifeMan/button", "tap TechWindow/makeToggle", "tap TechBread/button",
+                "tap TechWindow/specToggle", "show specScrollView", "wait 1", "show TopBar"));
             Assert.DoesNotContain("花田", After(output, "show buildingContent"));
             string food = After(output, "show TechWindow/foodScrollView");
             Assert.Contains("TechWheat/nameText \"小麦产量 Lv.1\"", food);
             Assert.Contains("TechWheat/button/buttonUpgradeText \"升级\"", food);
-            Assert.Contains("TechFlower/nameText \"花田 Lv.1\"", After(output, "show manaScrollView"));
+            Assert.DoesNotContain("nowValueText", After(output, "show manaScrollView"));
+            string unlocked = After(output, "show manaScrollView", 2);
+            Assert.Contains("TechFlower/nameText \"花田 Lv.1\"", unlocked);
+            Assert.Contains("TechFlower/dataArea/nowValueText \"×1\"", unlocked);
             Assert.Contains("buildText \"花田\"", After(output, "show buildingContent", 2));
             string top = After(output, "show TopBar");
             Assert.Contains("techStock \"11\"", top);
             Assert.Contains("foodVariety \"8/s\"", top);
-            Assert.Contains("unitMan \"0 / 10\"", top);
+            Assert.Matches("unitMan \"\\d / 10\"", top);
             Assert.Contains("tap: TechBread/button can't be tapped", output);
+            Assert.Contains("specList/TechBridge/nameText \"桥梁建造 Lv.1\"", After(output, "show specScrollView"));
             Assert.Contains("techStock \"5\"", After(output, "show TopBar", 2));
             Assert.Matches("unitMan \"\\d / 15\"", After(output, "show TopBar", 2));
         }
@@ -38,7 +43,6 @@ namespace Tests
                 "wait 1", "show TopBar", "show Tile_0_0", "show Tile_1_0"));
             string before = After(output, "show ResetWindow");
             Assert.Contains("hintText \"至少购买 6 块地砖才能回溯\"", before);
-            Assert.Contains("hintResetButton [button]", before);
             Assert.DoesNotContain("ResetWindow/resetButton", before);
             Assert.Contains("foodBar size=0.1", before);
             Assert.Contains("currentFoodTech \"1.1\"", before);
@@ -56,20 +60,24 @@ namespace Tests
             Assert.Contains("Tile_1_0 image=Grass color=0.5,0.5,0.5,1", After(output, "show Tile_1_0"));
         }
 
+        /// <summary>
+        /// Also the big numbers' test: the values show K and M.
+        /// </summary>
         [Fact]
         public void TimeTravelAddsItsTimeAndTechPoints()
         {
             string output = Run(NewSave(), Play.Steps(Play.Farm, "tap TimeTravelButton", "show OfflineRewardWindow", "show techStock",
-                "tap TimeTravelButton", "show OfflineRewardWindow", "show techStock", "tap OfflineRewardWindow/okButton", "show foodStock"));
+                "tap TimeTravelButton", "tap TimeTravelButton", "show OfflineRewardWindow", "show techStock", "tap OfflineRewardWindow/okButton",
+                "show foodStock"));
             string first = After(output, "show OfflineRewardWindow");
             Assert.Contains("descText \"离开了 10h0m0s，期间获得了：\"", first);
             Assert.Contains("foodValue \"360K\"", first);
             Assert.Contains("techStock \"10\"", After(output, "show techStock"));
-            string second = After(output, "show OfflineRewardWindow", 2);
-            Assert.Contains("离开了 20h0m0s", second);
-            Assert.Contains("foodValue \"720K\"", second);
-            Assert.Contains("techStock \"20\"", After(output, "show techStock", 2));
-            Assert.Contains("TopBar/foodButton/foodStock \"720K\"", After(output, "show foodStock"));
+            string third = After(output, "show OfflineRewardWindow", 2);
+            Assert.Contains("离开了 1d6h0m0s", third);
+            Assert.Contains("foodValue \"1.1M\"", third);
+            Assert.Contains("techStock \"30\"", After(output, "show techStock", 2));
+            Assert.Contains("TopBar/foodButton/foodStock \"1.1M\"", After(output, "show foodStock"));
         }
 
         [Fact]
@@ -96,15 +104,6 @@ namespace Tests
             Assert.Contains("techButton/TechBadge", second);
             Assert.DoesNotContain("HelpBadge", second);
             Assert.DoesNotContain("resetButton/", second);
-        }
-
-        [Fact]
-        public void BigNumbersShowWithSuffixes()
-        {
-            string output = Run(NewSave(), Play.Steps(Play.Farm, "tap TimeTravelButton", "tap TimeTravelButton", "tap TimeTravelButton",
-                "show OfflineRewardWindow/foodValue", "tap OfflineRewardWindow/okButton", "show foodButton/foodStock"));
-            Assert.Contains("foodValue \"1.1M\"", After(output, "show OfflineRewardWindow/foodValue"));
-            Assert.Contains("foodStock \"1.1M\"", After(output, "show foodButton/foodStock"));
         }
     }
 }

@@ -8,6 +8,11 @@ namespace Tests
 {
     public class JobsSystem
     {
+        /// <summary>
+        /// What the test's own time server answers, in whole seconds.
+        /// </summary>
+        private static readonly DateTime Served = new DateTime(2001, 2, 3, 4, 5, 6, DateTimeKind.Local);
+
         private static string OfflineTimeFile(string save)
         {
             return Path.Combine(save, "SaveGame", "OfflineTimeManager", "OfflineTime.json");
@@ -19,22 +24,23 @@ namespace Tests
         }
 
         /// <summary>
-        /// Moves the saved time of the last save back, as if the player had been away that long.
+        /// Sets the time of the last save, as if the player had left then.
         /// </summary>
-        private static void GoBack(string save, TimeSpan away)
+        private static void SetSavedTime(string save, DateTime time)
         {
-            File.WriteAllText(OfflineTimeFile(save), JsonSerializer.Serialize((SavedTime(save) - away).ToBinary().ToString()));
+            File.WriteAllText(OfflineTimeFile(save), JsonSerializer.Serialize(time.ToBinary().ToString()));
         }
 
         [Fact]
         public void OfflineRewardOnALaterStartShowsTheTimeAwayAndIsClaimed()
         {
             string save = NewSave();
-            Run(save, Play.Steps(Play.Farm, "wait 2"));
-            GoBack(save, TimeSpan.FromHours(2));
-            string output = Run(save, "wait 1", "show OfflineRewardWindow", "tap OfflineRewardWindow/okButton", "show foodStock");
+            Run(save, Play.Farm);
+            SetSavedTime(save, Served - TimeSpan.FromHours(2));
+            string output = RunWith(FixedTimeServer(Served), save, "wait 1", "show OfflineRewardWindow", "tap OfflineRewardWindow/okButton",
+                "show foodStock");
             string window = After(output, "show OfflineRewardWindow");
-            Assert.Contains("离开了 2h0m", window);
+            Assert.Contains("离开了 2h0m0s", window);
             Assert.Contains("foodValue \"72K\"", window);
             Assert.Contains("adButton [button, disabled]", window);
             Assert.Contains("foodStock \"72K\"", After(output, "show foodStock"));
@@ -44,10 +50,10 @@ namespace Tests
         public void ComingBackAfterOverAMinuteShowsTheReward()
         {
             string save = NewSave();
-            string output = Run(save, Play.Steps(Play.Farm, "pause", (Action)(() => GoBack(save, TimeSpan.FromMinutes(2))), "resume",
-                "wait 1", "show OfflineRewardWindow", "tap OfflineRewardWindow/okButton", "pause", "resume", "wait 1",
-                "show OfflineRewardWindow"));
-            Assert.Contains("离开了 2m", After(output, "show OfflineRewardWindow"));
+            Action away = () => SetSavedTime(save, SavedTime(save) - TimeSpan.FromMinutes(2));
+            string output = Run(save, Play.Steps(Play.Farm, "pause", away, "resume", "wait 1", "show OfflineRewardWindow",
+                "tap OfflineRewardWindow/okButton", "pause", "resume", "wait 1", "show OfflineRewardWindow"));
+            Assert.Contains("离开了 2m0s", After(output, "show OfflineRewardWindow"));
             Assert.Contains("foodValue \"1.2K\"", After(output, "show OfflineRewardWindow"));
             Assert.DoesNotContain("OfflineRewardWindow", After(output, "show OfflineRewardWindow", 2));
         }
@@ -58,11 +64,11 @@ namespace Tests
             string save = NewSave();
             string first = Run(save, Play.Steps(Play.Barrack, "tap Tile_0_0", "tap upgradeButton", "tap TopBar/techButton", "wait 1",
                 "tap TechWindow/manaToggle", "tap TechFlower/button", "tap TechWindow/cancelButton", Play.Travel, "tap Tile_3_0",
-                "tap startBattleButton", "wait 5", "tap BattleRewardWindow/okButton", "tap quitButton", "tap SideButtonBar/helpButton",
+                "tap startBattleButton", "wait 6", "tap BattleRewardWindow/okButton", "tap quitButton", "tap SideButtonBar/helpButton",
                 "tap HelpWindow/closeButton", "tap SideButtonBar/settingButton", "slide flexibleHeight 0.5", "tap SettingWindow/cancelButton",
                 "show TopBar"));
             string second = Run(save, "wait 1", "tap OfflineRewardWindow/okButton", "show Tile_0_0/lvBar", "show Tile_1_0", "show Tile_2_0",
-                "show Tile_3_0", "show TopBar", "show SideButtonBar", "show SafeZoneTop", "tap TopBar/techButton", "wait 1",
+                "show Tile_3_0", "show Tile_1_2", "show TopBar", "show SideButtonBar", "show SafeZoneTop", "tap TopBar/techButton", "wait 1",
                 "tap TechWindow/manaToggle", "show manaScrollView");
             Assert.Contains("techStock \"25\"", After(first, "show TopBar"));
             Assert.Contains("lvText \"2\"", After(second, "show Tile_0_0/lvBar"));
@@ -70,6 +76,7 @@ namespace Tests
             Assert.Contains("buildingImage image=KnifeBarrack", After(second, "show Tile_2_0"));
             Assert.DoesNotContain("EnemyGroup", After(second, "show Tile_3_0"));
             Assert.Contains("Tile_3_0 image=Swamp color=0.5,0.5,0.5,1 [button]", After(second, "show Tile_3_0"));
+            Assert.DoesNotContain("EnemyGroup", After(second, "show Tile_1_2"));
             string top = After(second, "show TopBar");
             Assert.Contains("techStock \"25\"", top);
             Assert.Contains("manaStock \"20\"", top);
@@ -109,11 +116,11 @@ namespace Tests
         [Fact]
         public void QAndEZoomTheMapBetweenItsLimits()
         {
-            string output = Run(NewSave(), "wait 1", "key Q", "wait 1", "show MapContent", "key E", "wait 1", "show MapContent", "key E",
-                "wait 1", "show MapContent");
-            Assert.Contains("MapContent scale=1.1", After(output, "show MapContent"));
-            Assert.Contains("MapContent scale=0.8", After(output, "show MapContent", 2));
-            Assert.Contains("MapContent scale=0.6", After(output, "show MapContent", 3));
+            string output = Run(NewSave(), "key Q", "wait 1", "show Viewport/Map1(Clone)", "key E", "wait 1",
+                "show Viewport/Map1(Clone)", "key E", "wait 1", "show Viewport/Map1(Clone)");
+            Assert.Contains("Viewport/Map1(Clone) scale=1.1", After(output, "show Viewport/Map1(Clone)"));
+            Assert.Contains("Viewport/Map1(Clone) scale=0.8", After(output, "show Viewport/Map1(Clone)", 2));
+            Assert.Contains("Viewport/Map1(Clone) scale=0.6", After(output, "show Viewport/Map1(Clone)", 3));
         }
 
         [Fact]
@@ -130,9 +137,10 @@ namespace Tests
         public void TheClockComesFromTheTimeServer()
         {
             string save = NewSave();
-            string synced = Run(save, "wait 1");
+            string synced = RunWith(FixedTimeServer(Served), save, "wait 1");
             Assert.Contains("[9]OfflineTimeManager saved successfully", synced);
-            Assert.True(Math.Abs((SavedTime(save) - DateTime.Now).TotalSeconds) < 60);
+            // The quit's time is the served one, moved on by the run's own seconds.
+            Assert.InRange((SavedTime(save) - Served).TotalSeconds, 0, 10);
             string unreachable = RunWith("http://127.0.0.1:9/", NewSave(), "wait 1");
             Assert.Contains("[TimeSync](DoSync) Sync failed", unreachable);
             Assert.DoesNotContain("[9]OfflineTimeManager", unreachable);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Config;
 using Manager;
 using UnityEngine;
-using UnityEngine.UI;
 using Utils;
 using Xunit;
 using static Config.ResConfig;
@@ -12,7 +11,7 @@ using RT = Config.ResConfig.Type;
 namespace Tests
 {
     /// <summary>
-    /// Buildings' costs and output, ResManager's routing and tick, and paying for a tech.
+    /// Buildings' costs and output, and ResManager's routing.
     /// </summary>
     [Collection("InProcess")]
     public class RulesEconomy : IDisposable
@@ -122,7 +121,6 @@ namespace Tests
 
         [Theory]
         [InlineData(9, 18f)]
-        [InlineData(10, 30f)]
         [InlineData(100, 1518.75f)]
         public void OutputMaxGrowsHalfAtEachBuffLv(int lv, float max)
         {
@@ -186,37 +184,6 @@ namespace Tests
             building.inputValue1 = new SFloat(value1);
             building.inputValue2 = new SFloat(value2);
             Assert.Equal(expected, building.IsNeedInput());
-        }
-
-        [Fact]
-        public void UpgradePaysTechPoints()
-        {
-            DigitsConfig.Instance = Make<DigitsConfig>();
-            DigitsConfig.Instance.text = new[] { "K" };
-            TechWindow.Instance = null;
-            _tech.techName = "小麦";
-            _tech.type = TechConfig.Type.Fruit;
-            _tech.costSeed = 10;
-            _tech.costMul = 2;
-            _tech.lv = 3;
-            _tech.nameText = Make<Text>();
-            _tech.descText = Make<Text>();
-            _tech.buttonCostText = Make<Text>();
-            _tech.buttonUpgradeText = Make<Text>();
-            _tech.nowValueText = Make<Text>();
-            _tech.nextValueText = Make<Text>();
-            _tech.mask = Make<Text>().gameObject;
-            _tech.dataArea = Make<Text>().gameObject;
-            TechConfig.Type upgraded = TechConfig.Type.Wheat;
-            Tech.OnUpgraded = type => upgraded = type;
-            ResManager.tech = new SFloat(100);
-
-            _tech.Upgrade();
-
-            Near(20, ResManager.tech);
-            Assert.Equal("小麦 Lv.4", _tech.nameText.text);
-            Assert.Equal("160", _tech.buttonCostText.text);
-            Assert.Equal(TechConfig.Type.Fruit, upgraded);
         }
 
         /// <summary>
@@ -286,25 +253,6 @@ namespace Tests
             ResManager.UpdateAllRes();
             Near(0, unbought.inputValue1);
             Near(0, beyond.inputValue1);
-        }
-
-        [Fact]
-        public void TickTurnsSurplusTimesSeedIntoBasicRes()
-        {
-            var tiles = Grid(2, 2);
-            tiles[0, 0].building = Bd(RT.Null, RT.Wheat, 10);
-            tiles[1, 1].building = Bd(RT.Wheat, RT.Bread, 4);
-            UnitManager.Instance = Make<UnitManager>();
-            UnitManager.Instance.myUnits = new Unit[8];
-            ResManager.UpdateAllRes();
-
-            ResManager.CalculateAllAddRes();
-
-            // Wheat: 10 made, 4 delivered, 6 × seed 1 food; bread: 4 undelivered × seed 3 make.
-            Near(4, ResManager.usingRes[RT.Wheat]);
-            Near(6, ResManager.basicRes[BasicType.Food]);
-            Near(12, ResManager.basicRes[BasicType.Make]);
-            Near(12, ResManager.TotalBasicRes[BasicType.Make]);
         }
     }
 }

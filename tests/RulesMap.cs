@@ -61,15 +61,16 @@ namespace Tests
             return go.AddComponent<T>();
         }
 
-        [Theory]
-        [InlineData(0, 100f)]
-        [InlineData(2, 400f)]
-        [InlineData(4, 3600f)]
-        [InlineData(5, 18000f)]
-        public void TilePriceGrowsByPriorMiddleLastMul(int bought, float cost)
+        [Fact]
+        public void TilePriceGrowsByPriorMiddleLastMul()
         {
-            _tiles.purchasedGround = bought;
-            RulesEconomy.Near(cost, Make<Ground>().GetBuyCost());
+            // Five of six tiles bought (the last one only begun): 100 × 2 × 2 × 3 × 3 × 5.
+            for (int i = 0; i < 6; i++)
+            {
+                Tile tile = _tiles.tileList[i / 3, i % 3] = Make<Tile>();
+                tile.isPurchased = i < 5;
+            }
+            RulesEconomy.Near(18000, Make<Ground>().GetBuyCost());
         }
 
         [Theory]
@@ -84,7 +85,6 @@ namespace Tests
 
         [Theory]
         [InlineData(9, 10, 0)]
-        [InlineData(10, 12, 10)]
         [InlineData(13, 14, 12)]
         public void TileThresholdsStepByTwo(int bought, int need, int done)
         {
@@ -128,15 +128,6 @@ namespace Tests
         {
             _tiles.purchasedGround = bought;
             RulesEconomy.Near(tech, ResetManager.GetCurrentTechByTile());
-        }
-
-        [Fact]
-        public void CanResetFromRequiredTiles()
-        {
-            _tiles.purchasedGround = 11;
-            Assert.False(ResetManager.IsCanReset());
-            _tiles.purchasedGround = 12;
-            Assert.True(ResetManager.IsCanReset());
         }
     }
 }

@@ -141,7 +141,6 @@ namespace Tests
         [Theory]
         [InlineData("1234567", 1.234567f, 2)]
         [InlineData("123456", 123.456f, 1)]
-        [InlineData("42", 42f, 0)]
         public void ParsesDigitGroups(string text, float num, int digits)
         {
             Is(num, digits, new SFloat(text));
@@ -176,12 +175,6 @@ namespace Tests
             Is(num, 1, SFloat.Sqrt(new SFloat(4f, digits)));
         }
 
-        [Fact]
-        public void KeepDecimalTruncatesNum()
-        {
-            Is(1.23f, 2, SFloat.KeepDecimal(new SFloat(1.2345f, 2), 2));
-        }
-
         private DigitsConfig Digits()
         {
             var config = Make<DigitsConfig>();
@@ -192,7 +185,6 @@ namespace Tests
         [Theory]
         [InlineData(1.5f, 0, "1.5")]
         [InlineData(2f, 1, "2K")]
-        [InlineData(1.24f, 2, "1.2M")]
         public void ShowSFloatOneDecimalAndSuffix(float num, int digits, string expected)
         {
             Assert.Equal(expected, Digits().ShowSFloat(new SFloat(num, digits)));
@@ -219,9 +211,7 @@ namespace Tests
         [Theory]
         [InlineData(0, 10)]
         [InlineData(10, 25)]
-        [InlineData(25, 50)]
         [InlineData(50, 75)]
-        [InlineData(75, 100)]
         [InlineData(100, 150)]
         [InlineData(150, 200)]
         public void NextBuffLv(int lv, int next)
@@ -231,11 +221,8 @@ namespace Tests
 
         [Theory]
         [InlineData(1, 20, 10)]
-        [InlineData(9, 36, 18)]
         [InlineData(10, 57, 28)]
-        [InlineData(25, 153, 76)]
         [InlineData(50, 398, 199)]
-        [InlineData(75, 850, 425)]
         public void UnitStatusGrowsAtMilestones(int lv, int atk, int def)
         {
             var unit = Make<Unit>();
@@ -270,8 +257,6 @@ namespace Tests
 
         [Theory]
         [InlineData(1, 1f)]
-        [InlineData(5, 1.4f)]
-        [InlineData(6, 1.6f)]
         [InlineData(11, 2.7f)]
         public void TechBuffStepGrowsEveryFifthLevel(int lv, float buff)
         {

@@ -28,8 +28,6 @@ namespace UnityEngine
         }
 
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-
-        public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
     }
 
     public struct Vector3
@@ -53,17 +51,15 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Keeps the Euler angles it was made from.
+    /// Nothing is drawn, so a rotation keeps no angles.
     /// </summary>
     public struct Quaternion
     {
-        public Vector3 eulerAngles;
-
         public static Quaternion identity => new Quaternion();
 
         public static Quaternion Euler(float x, float y, float z)
         {
-            return new Quaternion { eulerAngles = new Vector3(x, y, z) };
+            return identity;
         }
     }
 
@@ -152,7 +148,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None,
         E,
         Q
     }
@@ -161,9 +156,7 @@ namespace UnityEngine
     {
         Began,
         Moved,
-        Stationary,
-        Ended,
-        Canceled
+        Ended
     }
 
     public struct Touch
@@ -322,12 +315,6 @@ namespace UnityEngine
                 _oneShotUntil = Math.Max(_oneShotUntil, Time.time + oneShot.length);
             }
         }
-
-        public void Stop()
-        {
-            _playing = false;
-            _oneShotUntil = -1f;
-        }
     }
 
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
@@ -362,8 +349,5 @@ namespace UnityEngine.Serialization
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public class FormerlySerializedAsAttribute : Attribute
     {
-        public FormerlySerializedAsAttribute(string oldName)
-        {
-        }
     }
 }

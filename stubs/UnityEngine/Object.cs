@@ -64,11 +64,6 @@ namespace UnityEngine
             return name + " (" + GetType().FullName + ")";
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return Instantiate(original, null);
-        }
-
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             return Cloner.Clone(original, parent);
@@ -112,10 +107,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         private readonly RectTransform _transform;
         private bool _activeSelf = true;
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name)
         {
@@ -279,11 +270,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>()
         {
             return _gameObject.GetComponentInChildren<T>();
-        }
-
-        public T[] GetComponentsInChildren<T>()
-        {
-            return _gameObject.GetComponentsInChildren<T>();
         }
 
         public T GetComponentInParent<T>()

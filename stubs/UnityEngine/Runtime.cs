@@ -394,10 +394,10 @@ namespace UnityEngine
     {
         internal static T Clone<T>(T original, Transform parent) where T : Object
         {
-            GameObject source = original is Component component ? component.gameObject : original as GameObject;
+            GameObject source = original as GameObject;
             if (source == null)
             {
-                throw new ArgumentException("Instantiate takes a GameObject or a component: " + original);
+                throw new ArgumentException("Instantiate takes a GameObject: " + original);
             }
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
             GameObject clone;
@@ -431,7 +431,7 @@ namespace UnityEngine
             map[source.transform] = clone.transform;
             foreach (Component c in source.components)
             {
-                if (c is Transform || !c)
+                if (c is Transform)
                 {
                     continue;
                 }
@@ -449,8 +449,7 @@ namespace UnityEngine
 
         /// <summary>
         /// Public and [SerializeField] fields are copied, references into the subtree mapped to their
-        /// copies; other fields keep their initialisers, as do events and dictionaries, which Unity
-        /// doesn't serialise.
+        /// copies; other fields keep their initialisers.
         /// </summary>
         private static void CopyFields(object source, object target, Dictionary<Object, Object> map)
         {
@@ -458,9 +457,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo field in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 {
-                    if (field.IsInitOnly || !(field.IsPublic || field.IsDefined(typeof(SerializeField), false))
-                        || field.IsDefined(typeof(NonSerializedAttribute), false) || typeof(Delegate).IsAssignableFrom(field.FieldType)
-                        || (field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(Dictionary<,>)))
+                    if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), false)))
                     {
                         continue;
                     }

@@ -16,8 +16,6 @@ namespace UnityEngine
 
         public Transform parent => _parent;
 
-        public int childCount => children.Count;
-
         public Vector3 localPosition
         {
             get { return m_LocalPosition; }

@@ -1,7 +1,7 @@
 // Stand-in for the SaveGame class of the SaveGamePro asset: each key is one JSON file,
 // <Application.persistentDataPath>/SaveGame/<key>.json (a '/' in a key makes a folder), written by a
-// small reflection-based serializer: public fields, non-public ones marked [Savable], none marked
-// [NonSavable]; an ISavable value goes through its OnWrite and OnRead.
+// small reflection-based serializer of public fields; an ISavable value goes through its OnWrite and
+// OnRead.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -103,7 +103,7 @@ namespace BayatGames.SaveGamePro
             }
             if (value is IList)
             {
-                // Arrays and lists.
+                // Arrays.
                 JsonArray items = new JsonArray();
                 foreach (object item in (IList)value)
                 {
@@ -160,16 +160,6 @@ namespace BayatGames.SaveGamePro
                 }
                 return dict;
             }
-            if (typeof(IList).IsAssignableFrom(type))
-            {
-                Type elementType = type.GetGenericArguments()[0];
-                IList list = (IList)Activator.CreateInstance(type, true);
-                foreach (JsonNode item in node.AsArray())
-                {
-                    list.Add(FromNode(item, elementType));
-                }
-                return list;
-            }
             // Fields missing from the file keep what the constructor gave them.
             object obj = Activator.CreateInstance(type, true);
             JsonObject fields = node.AsObject();
@@ -190,7 +180,7 @@ namespace BayatGames.SaveGamePro
         /// </summary>
         private static bool IsText(Type type)
         {
-            return type == typeof(string) || type.IsEnum || type.IsPrimitive || type == typeof(decimal);
+            return type == typeof(string) || type.IsEnum || type.IsPrimitive;
         }
 
         private static string ToText(object value)
@@ -198,10 +188,6 @@ namespace BayatGames.SaveGamePro
             if (value is float)
             {
                 return ((float)value).ToString("R", CultureInfo.InvariantCulture);
-            }
-            if (value is double)
-            {
-                return ((double)value).ToString("R", CultureInfo.InvariantCulture);
             }
             return Convert.ToString(value, CultureInfo.InvariantCulture);
         }
@@ -216,8 +202,7 @@ namespace BayatGames.SaveGamePro
         }
 
         /// <summary>
-        /// Instance fields of the type and its base types: public ones and those marked [Savable],
-        /// leaving out those marked [NonSavable].
+        /// Public instance fields of the type and its base types.
         /// </summary>
         private static IEnumerable<FieldInfo> SavedFields(Type type)
         {
@@ -227,8 +212,7 @@ namespace BayatGames.SaveGamePro
                                                  | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
                 foreach (FieldInfo field in fields)
                 {
-                    if ((field.IsPublic || field.IsDefined(typeof(SavableAttribute), false))
-                        && !field.IsDefined(typeof(NonSavableAttribute), false))
+                    if (field.IsPublic)
                     {
                         yield return field;
                     }

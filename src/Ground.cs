@@ -1,4 +1,3 @@
-using System.Linq;
 using Config;
 using Manager;
 using UnityEngine;
@@ -23,9 +22,7 @@ public class Ground : MonoBehaviour
         Map map = MapManager.Instance.GetCurrentMap();
         int total = TileManager.Instance.tileList.Length;
         SFloat cost = new SFloat(map.tileCostSeed);
-        // Counts isPurchased, set at the start of a purchase, not purchasedGround, which grows
-        // only when the purchase's animation ends.
-        int bought = TileManager.Instance.tileList.Cast<Tile>().Count(tile => tile.isPurchased);
+        int bought = TileManager.Instance.CountPurchased();
         for (int i = 0; i < bought; i++)
         {
             if (i < map.tilePriorNumber)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using BayatGames.SaveGamePro;
 using Config;
 using UnityEngine;
@@ -188,12 +189,16 @@ namespace Manager
 
         private void CountPurchasedGround()
         {
-            purchasedGround = 0;
-            foreach (Tile tile in tileList)
-            {
-                if (tile.isPurchased)
-                    purchasedGround++;
-            }
+            purchasedGround = CountPurchased();
+        }
+
+        /// <summary>
+        /// The tiles whose isPurchased is set: unlike purchasedGround, this counts a buy whose
+        /// animation still runs.
+        /// </summary>
+        public int CountPurchased()
+        {
+            return tileList.Cast<Tile>().Count(tile => tile.isPurchased);
         }
 
         /// <summary>

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Config;
 using Manager;
@@ -13,27 +12,8 @@ namespace Tests
     /// The build list's barrack limit, and buff towers reaching the buildings of their tag.
     /// </summary>
     [Collection("InProcess")]
-    public class RulesBuild : IDisposable
+    public class RulesBuild : InactiveHolder
     {
-        private readonly GameObject _holder = new GameObject("RulesBuild");
-
-        public RulesBuild()
-        {
-            _holder.SetActive(false);
-        }
-
-        public void Dispose()
-        {
-            UnityEngine.Object.DestroyImmediate(_holder);
-        }
-
-        private T Make<T>(Transform parent = null) where T : Component
-        {
-            GameObject go = new GameObject(typeof(T).Name);
-            go.transform.SetParent(parent ?? _holder.transform, false);
-            return go.AddComponent<T>();
-        }
-
         [Fact]
         public void NoBarrackPastEightSquadsEvenWithTheCost()
         {

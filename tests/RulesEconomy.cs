@@ -14,14 +14,12 @@ namespace Tests
     /// Buildings' costs and output, and ResManager's routing.
     /// </summary>
     [Collection("InProcess")]
-    public class RulesEconomy : IDisposable
+    public class RulesEconomy : InactiveHolder
     {
-        private readonly GameObject _holder = new GameObject("RulesEconomy");
         private readonly Tech _tech;
 
         public RulesEconomy()
         {
-            _holder.SetActive(false);
             // ResManager makes its static dictionaries in Awake; its object isn't needed after.
             UnityEngine.Object.DestroyImmediate(new GameObject("ResManager").AddComponent<ResManager>().gameObject);
             Building.OnUpdated = null;
@@ -45,18 +43,6 @@ namespace Tests
             var techs = Make<TechManager>();
             techs.techDict = new Dictionary<TechConfig.Type, Tech> { { TechConfig.Type.Wheat, _tech } };
             TechManager.Instance = techs;
-        }
-
-        public void Dispose()
-        {
-            UnityEngine.Object.DestroyImmediate(_holder);
-        }
-
-        private T Make<T>() where T : Component
-        {
-            var go = new GameObject(typeof(T).Name);
-            go.transform.SetParent(_holder.transform, false);
-            return go.AddComponent<T>();
         }
 
         private Res MakeRes(RT type, BasicType basicType, int seed)

@@ -13,16 +13,14 @@ namespace Tests
     /// The tile price and ResetManager's thresholds and tech, on a map of six tiles.
     /// </summary>
     [Collection("InProcess")]
-    public class RulesMap : IDisposable
+    public class RulesMap : InactiveHolder
     {
-        private readonly GameObject _holder = new GameObject("RulesMap");
         private readonly Map _map;
         private readonly TileManager _tiles;
         private readonly TechConfig _techConfig;
 
         public RulesMap()
         {
-            _holder.SetActive(false);
             _map = Make<Map>();
             _map.id = 1;
             _map.multiple = 1;
@@ -47,18 +45,6 @@ namespace Tests
             {
                 { BasicType.Food, new SFloat() }, { BasicType.Make, new SFloat() }, { BasicType.Mana, new SFloat() }
             };
-        }
-
-        public void Dispose()
-        {
-            UnityEngine.Object.DestroyImmediate(_holder);
-        }
-
-        private T Make<T>() where T : Component
-        {
-            var go = new GameObject(typeof(T).Name);
-            go.transform.SetParent(_holder.transform, false);
-            return go.AddComponent<T>();
         }
 
         [Fact]

@@ -12,30 +12,8 @@ namespace Tests
     /// units and techs.
     /// </summary>
     [Collection("InProcess")]
-    public class RulesNumbers : IDisposable
+    public class RulesNumbers : InactiveHolder
     {
-        private readonly GameObject _holder = new GameObject("RulesNumbers");
-
-        public RulesNumbers()
-        {
-            _holder.SetActive(false);
-        }
-
-        public void Dispose()
-        {
-            UnityEngine.Object.DestroyImmediate(_holder);
-        }
-
-        /// <summary>
-        /// A component on a new object under the inactive holder, so Awake and OnEnable don't run.
-        /// </summary>
-        private T Make<T>() where T : Component
-        {
-            var go = new GameObject(typeof(T).Name);
-            go.transform.SetParent(_holder.transform, false);
-            return go.AddComponent<T>();
-        }
-
         private static void Is(float num, int digits, SFloat value)
         {
             Assert.Equal(digits, value.Digits);

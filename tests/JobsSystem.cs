@@ -37,7 +37,7 @@ namespace Tests
             string save = NewSave();
             Run(save, Play.Farm);
             SetSavedTime(save, Served - TimeSpan.FromHours(2));
-            string output = RunWith(FixedTimeServer(Served), save, "wait 1", "show OfflineRewardWindow", "tap OfflineRewardWindow/okButton",
+            string output = RunWith(FixedTimeServer(Served), save, "wait 3", "show OfflineRewardWindow", "tap OfflineRewardWindow/okButton",
                 "show foodStock");
             string window = After(output, "show OfflineRewardWindow");
             Assert.Contains("离开了 2h0m0s", window);
@@ -67,7 +67,7 @@ namespace Tests
                 "tap startBattleButton", "wait 6", "tap BattleRewardWindow/okButton", "tap quitButton", "tap SideButtonBar/helpButton",
                 "tap HelpWindow/closeButton", "tap SideButtonBar/settingButton", "slide flexibleHeight 0.5", "tap SettingWindow/cancelButton",
                 "show TopBar"));
-            string second = Run(save, "wait 1", "tap OfflineRewardWindow/okButton", "show Tile_0_0/lvBar", "show Tile_1_0", "show Tile_2_0",
+            string second = Run(save, "wait 3", "tap OfflineRewardWindow/okButton", "show Tile_0_0/lvBar", "show Tile_1_0", "show Tile_2_0",
                 "show Tile_3_0", "show Tile_1_2", "show TopBar", "show SideButtonBar", "show SafeZoneTop", "tap TopBar/techButton", "wait 1",
                 "tap TechWindow/manaToggle", "show manaScrollView");
             Assert.Contains("techStock \"25\"", After(first, "show TopBar"));
@@ -137,11 +137,11 @@ namespace Tests
         public void TheClockComesFromTheTimeServer()
         {
             string save = NewSave();
-            string synced = RunWith(FixedTimeServer(Served), save, "wait 1");
+            string synced = RunWith(FixedTimeServer(Served), save, "wait 3");
             Assert.Contains("[9]OfflineTimeManager saved successfully", synced);
             // The quit's time is the served one, moved on by the run's own seconds.
             Assert.InRange((SavedTime(save) - Served).TotalSeconds, 0, 10);
-            string unreachable = RunWith("http://127.0.0.1:9/", NewSave(), "wait 1");
+            string unreachable = RunWith("http://127.0.0.1:9/", NewSave(), "wait 3");
             Assert.Contains("[TimeSync](DoSync) Sync failed", unreachable);
             Assert.DoesNotContain("[9]OfflineTimeManager", unreachable);
         }

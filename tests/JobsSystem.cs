@@ -43,7 +43,8 @@ namespace Tests
             Assert.Contains("离开了 2h0m0s", window);
             Assert.Contains("foodValue \"72K\"", window);
             Assert.Contains("adButton [button, disabled]", window);
-            Assert.Contains("foodStock \"72K\"", After(output, "show foodStock"));
+            // The 20 kept and the farm's 10 a second while the sync is waited for round to 72K or 72.1K.
+            Assert.Matches("foodStock \"72(\\.1)?K\"", After(output, "show foodStock"));
         }
 
         [Fact]

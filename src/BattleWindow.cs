@@ -213,6 +213,8 @@ public class BattleWindow : MonoBehaviour
 
     private void Lose()
     {
+        // A loss shows no hint on quit, whatever an earlier boss win set.
+        _showHintWindow = 0;
         loseGo.gameObject.SetActive(true);
     }
 

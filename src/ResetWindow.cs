@@ -49,6 +49,15 @@ public class ResetWindow : MonoBehaviour
     [Header("二次确认弹窗_回溯科技量")]
     public Text secondConfirmTech;
 
+    //提示文本模板，含 {1}
+    private string _originalHintText;
+
+    private void Awake()
+    {
+        // Kept before OnEnable's first refresh fills in "{1}".
+        _originalHintText = hintText.text;
+    }
+
     // Start is called before the first frame update
     private void Start()
     {
@@ -108,8 +117,8 @@ public class ResetWindow : MonoBehaviour
                                    MapManager.Instance.GetMapMaxPurchasedTiles() /
                                    (float) TileManager.Instance.tileList.Length * 100
                                ) + "% (" + MapManager.Instance.GetMapMaxPurchasedTiles() + ")";
-        // Replacement edits the text in place, so "{1}" is filled only the first time this runs.
-        hintText.text = hintText.text.Replace("{1}", MapManager.Instance.GetCurrentMap().tileRequire.ToString());
+        // Filled from the template each time, so a changed map shows its own requirement.
+        hintText.text = _originalHintText.Replace("{1}", MapManager.Instance.GetCurrentMap().tileRequire.ToString());
 
         UpdateUpgradeButton();
     }

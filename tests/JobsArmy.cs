@@ -29,14 +29,21 @@ namespace Tests
         [Fact]
         public void BattlesAreLostWonRewardedAndTheBossClearsTheMap()
         {
-            // A battle step a second: three to lose, four to win.
+            // A battle step a second: three to lose, four to win. After the boss, map 1 starts again and a
+            // new squad loses to it: no hint. The build list keeps its sort for the swamp bought last
+            // (1 bakery, 3 farm, 4 barrack).
             string output = Run(NewSave(), Play.Steps(Play.Bakery, Play.Travel, Play.Buy("Tile_2_0"), "tap Tile_2_1", "show BattleInfo",
                 "tap BattleInfo/cancelButton", Play.Build("Tile_2_0", 4), "wait 2", "tap Tile_2_1", "tap startBattleButton", "wait 5",
                 "show BattleWindow", "tap quitButton", Play.Travel, "tap Tile_3_0", "tap startBattleButton", "wait 6", "show BattleWindow",
                 "show BattleRewardWindow", "show manaButton", "tap BattleRewardWindow/okButton", "show manaButton", "tap quitButton",
                 "tap Tile_2_1", "tap startBattleButton", "wait 6", "tap BattleRewardWindow/okButton", "tap quitButton", "show HintWindow",
                 "tap HintWindow/closeButton", Play.Buy("Tile_3_0"), Play.Buy("Tile_0_1"), Play.Buy("Tile_1_1"),
-                "tap SideButtonBar/resetButton", "tap ResetWindow/changeMapButton", "show MapWindow"));
+                "tap SideButtonBar/resetButton", "tap ResetWindow/changeMapButton", "show MapWindow", "tap MapInfo(Clone)#1/button",
+                "tap secondConfirmYes", "wait 1", Play.Build("Tile_0_0", 3), Play.Travel, Play.Buy("Tile_1_0"), Play.Build("Tile_1_0", 1),
+                Play.Travel, Play.Buy("Tile_2_0"), Play.Build("Tile_2_0", 4), "wait 2", "tap Tile_2_1", "tap startBattleButton", "wait 5",
+                "show BattleWindow", "tap quitButton", "show HintWindow", Play.Buy("Tile_0_1"), Play.Buy("Tile_1_1"), Play.Buy("Tile_0_2"),
+                "tap SideButtonBar/resetButton", "tap ResetWindow/changeMapButton", "tap MapInfo(Clone)#2/button", "tap secondConfirmYes",
+                "wait 1", "tap SideButtonBar/resetButton", "show ResetWindow"));
             Assert.Contains("startBattleButton [button, disabled]", After(output, "show BattleInfo"));
             Assert.Contains("startButtonText \"战士数量不足\"", After(output, "show BattleInfo"));
             string lost = After(output, "show BattleWindow");
@@ -53,6 +60,10 @@ namespace Tests
             string maps = After(output, "show MapWindow");
             Assert.Contains("MapInfo(Clone)#2/title \"幽暗森林\"", maps);
             Assert.Contains("MapInfo(Clone)#2/button [button]", maps);
+            Assert.Contains("BattleWindow/loseGo", After(output, "show BattleWindow", 3));
+            Assert.DoesNotContain("HintWindow", After(output, "show HintWindow", 2));
+            // Map 2's own tile requirement.
+            Assert.Contains("hintText \"至少购买 5 块地砖才能回溯\"", After(output, "show ResetWindow"));
         }
     }
 }

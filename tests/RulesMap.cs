@@ -97,6 +97,9 @@ namespace Tests
             // Done 12 tiles: (12 - 5)² / 4 × 2².
             RulesEconomy.Near(49, ResetManager.GetCurrentTechByTile());
             RulesEconomy.Near(55 + 3 * Math.Sqrt(6.7) + 3 * Math.Sqrt(12.1), ResetManager.GetResetTech());
+            // The next threshold, 2700000, weighs the same: × 1.6 and × 2.8.
+            RulesEconomy.Near(3 * Math.Sqrt(21.1), ResetManager.GetNextTechByBasicRes(BasicType.Make));
+            RulesEconomy.Near(3 * Math.Sqrt(37.3), ResetManager.GetNextTechByBasicRes(BasicType.Mana));
         }
 
         [Fact]

@@ -80,9 +80,13 @@ namespace Manager
             return CalculateTechByTile(GetCurrentLevelDoneByTile());
         }
         
+        /// <summary>
+        /// The next threshold is weighted as in GetCurrentTechByBasicRes.
+        /// </summary>
         public static SFloat GetNextTechByBasicRes(BasicType type)
         {
-            return CalculateTechByBasicRes(GetCurrentLevelNeedByBasicRes(type));
+            return CalculateTechByBasicRes(GetCurrentLevelNeedByBasicRes(type)
+                                           * (type == BasicType.Make ? 1.6f : type == BasicType.Mana ? 2.8f : 1.0f));
         }
 
         public static SFloat GetNextTechByTile()

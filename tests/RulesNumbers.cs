@@ -52,9 +52,10 @@ namespace Tests
         }
 
         [Fact]
-        public void SubtractRenormalisesDownward()
+        public void SubtractRenormalisesDownwardAndKeepsTheSign()
         {
             Is(700f, 0, new SFloat(1.2f, 1) - new SFloat(500));
+            Is(-300f, 0, new SFloat(200) - new SFloat(500));
         }
 
         [Fact]

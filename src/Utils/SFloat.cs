@@ -273,7 +273,8 @@ namespace Utils
                 nDigit--;
             }
 
-            ret.Num = nNum;
+            // Swapped operands give a negative difference: 200 - 500 is -300.
+            ret.Num = big == a ? nNum : -nNum;
             ret.Digits = nDigit;
 
             return ret;

@@ -58,7 +58,8 @@ public class OfflineTimeManager : MonoBehaviour
         // Reloads on every call so the result measures from the last saved time.
         Load();
 
-        DateTime offlineTime = DateTime.FromBinary(Convert.ToInt64(_offlineTime));
+        // UtcNow is UTC; a time saved by an older version is local, and is brought to UTC too.
+        DateTime offlineTime = DateTime.FromBinary(Convert.ToInt64(_offlineTime)).ToUniversalTime();
         TimeSpan ts = nowTime.Subtract(offlineTime);
 
         switch(type)
@@ -85,7 +86,7 @@ public class OfflineTimeManager : MonoBehaviour
         
         Load();
 
-        DateTime offlineTime = DateTime.FromBinary(Convert.ToInt64(_offlineTime));
+        DateTime offlineTime = DateTime.FromBinary(Convert.ToInt64(_offlineTime)).ToUniversalTime();
         TimeSpan ts = nowTime.Subtract(offlineTime);
 
         switch(type)

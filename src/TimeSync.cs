@@ -55,8 +55,8 @@ public class TimeSync : MonoBehaviour
             var timeStamp =
                 Convert.ToInt64(www.text.Replace("{\"api\":\"mtop.common.getTimestamp\",\"v\":\"*\",\"ret\":[\"SUCCESS::接口调用成功\"],\"data\":{\"t\":\"","").Replace("\"}}",""));
 
-            DateTime dtStamp = new System.DateTime(1970, 1, 1, 0, 0, 0);
-            _syncedTimeUtc = TimeZone.CurrentTimeZone.ToLocalTime( dtStamp).AddMilliseconds(Convert.ToDouble(timeStamp));
+            DateTime dtStamp = new System.DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            _syncedTimeUtc = dtStamp.AddMilliseconds(Convert.ToDouble(timeStamp));
             // Paired with the timestamp so UtcNow adds only the seconds elapsed since this sync.
             _syncedTimeUnity = Time.realtimeSinceStartup;
 

@@ -11,7 +11,7 @@ namespace Tests
         /// <summary>
         /// What the test's own time server answers, in whole seconds.
         /// </summary>
-        private static readonly DateTime Served = new DateTime(2001, 2, 3, 4, 5, 6, DateTimeKind.Local);
+        private static readonly DateTime Served = new DateTime(2001, 2, 3, 4, 5, 6, DateTimeKind.Utc);
 
         private static string OfflineTimeFile(string save)
         {
@@ -142,6 +142,7 @@ namespace Tests
             Assert.Contains("[9]OfflineTimeManager saved successfully", synced);
             // The quit's time is the served one, moved on by the run's own seconds.
             Assert.InRange((SavedTime(save) - Served).TotalSeconds, 0, 10);
+            Assert.Equal(DateTimeKind.Utc, SavedTime(save).Kind);
             string unreachable = RunWith("http://127.0.0.1:9/", NewSave(), "wait 3");
             Assert.Contains("[TimeSync](DoSync) Sync failed", unreachable);
             Assert.DoesNotContain("[9]OfflineTimeManager", unreachable);

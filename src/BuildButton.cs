@@ -46,6 +46,11 @@ public class BuildButton : MonoBehaviour
         ResManager.OnUpdated += UpdateUi;
     }
 
+    private void OnDestroy()
+    {
+        ResManager.OnUpdated -= UpdateUi;
+    }
+
     // Update is called once per frame
     private void Update()
     {
@@ -111,8 +116,8 @@ public class BuildButton : MonoBehaviour
         }
         else
         {
-            // Only hides areas, never reactivates them, so a reused button keeps an area hidden
-            // after a Null input.
+            // Shown again, so a reused button doesn't keep an area hidden after a Null input.
+            input2Area.SetActive(true);
             input2Icon.sprite = ResConfig.Instance.resDict[building.inputType2].spriteImage;
         }
 
@@ -123,6 +128,7 @@ public class BuildButton : MonoBehaviour
         }
         else
         {
+            inputArea.SetActive(true);
             inputIcon.sprite = ResConfig.Instance.resDict[building.inputType1].spriteImage;
         }
 

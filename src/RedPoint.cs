@@ -47,6 +47,13 @@ public class RedPoint : MonoBehaviour
         Show(_isShow);
     }
 
+    private void OnDestroy()
+    {
+        OnUpdate -= UpdateUi;
+        OnMustUpdate -= MustUpdateUi;
+        SaveManager.onSave -= Save;
+    }
+
     // Update is called once per frame
     private void Update()
     {

@@ -47,6 +47,11 @@ public class ResGrandTotalInfo : MonoBehaviour
         ResManager.OnUpdated += UpdateUi;
     }
 
+    private void OnDestroy()
+    {
+        ResManager.OnUpdated -= UpdateUi;
+    }
+
     // Update is called once per frame
     private void Update()
     {

@@ -39,11 +39,18 @@ public class ResInfoUnit : MonoBehaviour
 
     private void OnEnable()
     {
-        // Subscribed on every OnEnable with no matching removal, so each activation adds another
-        // listener.
+        // Removed first, so each activation keeps one listener; a row hidden by UpdateUi stays
+        // subscribed and shows again when its slot fills.
+        ResManager.OnUpdated -= UpdateUi;
         ResManager.OnUpdated += UpdateUi;
+        gameObject.GetComponent<Button>().onClick.RemoveListener(ShowUnitInfo);
         gameObject.GetComponent<Button>().onClick.AddListener(ShowUnitInfo);
         UpdateUi();
+    }
+
+    private void OnDestroy()
+    {
+        ResManager.OnUpdated -= UpdateUi;
     }
 
 /// <summary>

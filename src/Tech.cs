@@ -58,6 +58,7 @@ public class Tech : MonoBehaviour
 
     private void OnDestroy()
     {
+        ResManager.OnTechChanged -= UpdateButtonUi;
     }
 
     public void Reset()

@@ -35,6 +35,12 @@ public class UnitInfoMini : MonoBehaviour
 
     public void ShowUnitInfo()
     {
+        // An empty slot has no details to show.
+        if (unit == null)
+        {
+            return;
+        }
+
         UnitInfo.Instance.Show(unit);
     }
 

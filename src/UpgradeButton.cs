@@ -38,6 +38,11 @@ public class UpgradeButton : MonoBehaviour
         Manager.ResManager.OnUpdated += UpdateUi;
     }
 
+    private void OnDestroy()
+    {
+        Manager.ResManager.OnUpdated -= UpdateUi;
+    }
+
     // Update is called once per frame
     void Update()
     {

@@ -86,9 +86,8 @@ public class Tile : MonoBehaviour
         UpdateTileColor();
 
         ResManager.OnUpdated += UpdateMark;
-        // Every tile subscribes, so one purchase refreshes the marks on all tiles. This handler is
-        // not removed in OnDestroy.
-        OnPurchased += (tile => { UpdateMark(); });
+        // Every tile subscribes, so one purchase refreshes the marks on all tiles.
+        OnPurchased += UpdateMark;
 
         isBuying = false;
         isBuilding = false;
@@ -194,6 +193,7 @@ public class Tile : MonoBehaviour
     {
         if (ResManager.OnUpdated != null)
             ResManager.OnUpdated -= UpdateMark;
+        OnPurchased -= UpdateMark;
     }
 
     private void UpdateGroundImage()
@@ -231,10 +231,17 @@ public class Tile : MonoBehaviour
             
     }
 
+    /// <summary>
+    /// OnPurchased handler: any tile's purchase refreshes this tile's marks.
+    /// </summary>
+    private void UpdateMark(Tile tile)
+    {
+        UpdateMark();
+    }
+
     private void UpdateMark()
     {
-        // Destroyed Unity objects compare equal to null; the OnPurchased handler outlives its
-        // tile, so this returns for destroyed tiles.
+        // Destroyed Unity objects compare equal to null, so this returns for destroyed tiles.
         if (!this)
             return;
 
@@ -267,6 +274,12 @@ public class Tile : MonoBehaviour
                 }
 
                 warningMark.gameObject.SetActive(building.IsNeedInput());
+            }
+            else
+            {
+                upgradeMark.gameObject.SetActive(false);
+                buffMark.gameObject.SetActive(false);
+                warningMark.gameObject.SetActive(false);
             }
         }
         else
@@ -357,7 +370,8 @@ public class Tile : MonoBehaviour
         // Unit buildings register their barrack with UnitManager and keep the returned unit.
         if (building.buildingTag == BuildingConfig.Tag.Unit)
         {
-            Barrack barrack = GetComponentInChildren<Barrack>();
+            // Looked up on the new building: a replaced one stays a child until the frame ends.
+            Barrack barrack = building.GetComponentInChildren<Barrack>();
             barrack.unit = UnitManager.Instance.AddUnits(barrack);
             barrack.UpdateUnitMaxMan();
             barrack.UpdateSelf();
@@ -397,12 +411,13 @@ public class Tile : MonoBehaviour
         // building tag.
         if (relic != null && !isPurchased)
         {
-            buildingImage.color = new Color(0.45f, 0.45f, 0.45f);
+            buildingImage.color = new Color(0.45f, 0.45f, 0.45f, buildingImage.color.a);
             buildingBg.color = new Color(0.33f, 0.33f, 0.33f);
         }
         else
         {
-            buildingImage.color = new Color(1, 1, 1);
+            // The alpha stays, so a bridge or tunnel keeps its hidden image.
+            buildingImage.color = new Color(1, 1, 1, buildingImage.color.a);
             
             switch (tmpBuilding.buildingTag)
             {

@@ -103,10 +103,12 @@ namespace Manager
             }
         }
 
-        ~ResManager()
+        private void OnDestroy()
         {
             StopAllCoroutines();
-            OnUpdated = null;
+            // A newer manager keeps the subscribers of its own session.
+            if (instance == this)
+                OnUpdated = null;
         }
 
         public static void StartTimer()

@@ -165,7 +165,8 @@ public class OfflineRewardManager : MonoBehaviour
         {
             yield return null;
 
-            if (TimeSync.Synced)
+            // Another wait may have shown the window this frame already.
+            if (TimeSync.Synced && _isWaitingUpdateRewardWindow)
             {
                 ShowRewardWindow();
             }

@@ -52,6 +52,8 @@ public class OfflineRewardWindow : MonoBehaviour
 
     private bool _isAdWatched;
 
+    private bool _isLoading;
+
     public static UnityAction<bool> OnClicked; // true: 观看广告 false：不观看广告
 
     public static OfflineRewardWindow Instance;
@@ -136,6 +138,7 @@ public class OfflineRewardWindow : MonoBehaviour
         manaDouble.text = "";
         manDouble.text = "";
         _isAdWatched = false;
+        _isLoading = false;
         // Enabled only if an ad is ready now. Later readiness arrives through SetAdButtonReady.
         adButton.interactable = AdsManager.Instance.isAdsReady;
         gameObject.SetActive(true);
@@ -157,6 +160,7 @@ public class OfflineRewardWindow : MonoBehaviour
         manaDouble.text = "";
         manDouble.text = "";
         _isAdWatched = false;
+        _isLoading = true;
         // No ad while loading, since the amounts are not known yet.
         adButton.interactable = false;
         gameObject.SetActive(true);
@@ -209,8 +213,9 @@ public class OfflineRewardWindow : MonoBehaviour
 
     private void SetAdButtonReady()
     {
-        // Does not re-enable the button once the ad has been watched in this showing.
-        if(!_isAdWatched)
+        // Does not enable the button once the ad has been watched in this showing, nor while
+        // loading, whose claim grants nothing.
+        if(!_isAdWatched && !_isLoading)
         adButton.interactable = true;
     }
     #endregion

@@ -38,7 +38,8 @@ namespace Tests
         {
             string output = Run(NewSave(), Play.Steps(Play.Farm, Play.Travel, "tap SideButtonBar/resetButton", "wait 1", "show ResetWindow",
                 "tap ResetWindow/cancelButton", Play.Buy("Tile_1_0"), Play.Buy("Tile_2_0"), Play.Buy("Tile_0_1"), Play.Buy("Tile_1_1"),
-                Play.Buy("Tile_0_2"), "tap SideButtonBar/resetButton", "wait 1", "show ResetWindow", "tap ResetWindow/changeMapButton",
+                Play.Buy("Tile_0_2"), Play.Buy("Tile_0_3"), Play.Build("Tile_0_3", 1), "show Tile_0_3", "tap SideButtonBar/resetButton",
+                "wait 1", "show ResetWindow", "tap ResetWindow/changeMapButton",
                 "show MapWindow", "tap MapWindow/cancelButton", "tap ResetWindow/resetButton", "show secondConfirm", "tap secondConfirmYes",
                 "wait 1", "show TopBar", "show Tile_0_0", "show Tile_1_0"));
             string before = After(output, "show ResetWindow");
@@ -47,6 +48,8 @@ namespace Tests
             Assert.Contains("foodBar size=0.1", before);
             Assert.Contains("currentFoodTech \"1.1\"", before);
             Assert.Contains("levelCell \"(1/16)\"", before);
+            // A bridge's own image stays hidden over its background.
+            Assert.Contains("Tile_0_3/buildingImage image=Bridge color=1,1,1,0", After(output, "show Tile_0_3"));
             string ready = After(output, "show ResetWindow", 2);
             Assert.Contains("ResetWindow/resetButton [button]", ready);
             Assert.Contains("sumText \"1.1\"", ready);

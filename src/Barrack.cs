@@ -1,8 +1,6 @@
-using System;
 using Config;
 using Manager;
 using UnityEngine;
-using UnityEngine.Events;
 
 /// <summary>
 ///     军营
@@ -21,22 +19,22 @@ public class Barrack : MonoBehaviour
     {
         // Subscribes to a static event, so every barrack hears every building update and filters
         // for its own building.
-        Building.OnUpdated = (UnityAction<Building>)Delegate.Combine(Building.OnUpdated, (UnityAction<Building>)delegate (Building tmpBuilding)
+        Building.OnUpdated += tmpBuilding =>
+        {
+            if (tmpBuilding == building)
             {
-                if (tmpBuilding == building)
-                {
-                    UpdateSelf();
-                }
-            });
+                UpdateSelf();
+            }
+        };
         // Filters on building.techType, which is a different field from techType used for training
         // points.
-        Tech.OnUpgraded = (UnityAction<TechConfig.Type>)Delegate.Combine(Tech.OnUpgraded, (UnityAction<TechConfig.Type>)delegate (TechConfig.Type type)
+        Tech.OnUpgraded += type =>
+        {
+            if (type == building.techType)
             {
-                if (type == building.techType)
-                {
-                    UpdateUnitMaxMan();
-                }
-            });
+                UpdateUnitMaxMan();
+            }
+        };
     }
 
     // Update is called once per frame

@@ -48,8 +48,8 @@ namespace Manager
             gameObject.SetActive(false);
             
             // The ad callbacks are static and are never removed here.
-            AdsManager.OnAdsFinish = AdsManager.OnAdsFinish + AdDone;
-            AdsManager.OnAdsReady = AdsManager.OnAdsReady + SetAdButtonReady;
+            AdsManager.OnAdsFinish += AdDone;
+            AdsManager.OnAdsReady += SetAdButtonReady;
 
             Instance = this;
         }

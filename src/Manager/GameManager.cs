@@ -21,7 +21,7 @@ namespace Manager
         {
             ScreenSize = new Vector2(Screen.width, Screen.height);
             
-            SaveManager.onSave = SaveManager.onSave + Save;
+            SaveManager.onSave += Save;
             
             GameStart();
         }

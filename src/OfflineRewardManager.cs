@@ -131,7 +131,7 @@ public class OfflineRewardManager : MonoBehaviour
     public void ShowRewardWindow()    // 计算离线奖励 & 更新离线奖励窗口
     {
         // Offline time is only computed from synced time. Until then a loading window is shown and
-        // timer1 waits.
+        // WaitForSync waits.
         if (TimeSync.Synced)
         {
             CalculateOfflineReward();
@@ -151,7 +151,7 @@ public class OfflineRewardManager : MonoBehaviour
         {
             OfflineRewardWindow.Instance.ShowWindowWithLoading();
             _isWaitingUpdateRewardWindow = true;
-            StartCoroutine(timer1());
+            StartCoroutine(WaitForSync());
         }
     }
 
@@ -159,7 +159,7 @@ public class OfflineRewardManager : MonoBehaviour
     /// Polls once per frame. ShowRewardWindow clears the flag once synced, which ends the loop.
     /// Closing the loading window also clears it.
     /// </summary>
-    IEnumerator timer1()
+    IEnumerator WaitForSync()
     {
         while (_isWaitingUpdateRewardWindow)
         {

@@ -45,8 +45,8 @@ public class Tile : MonoBehaviour
 
     public bool isBuying;
     public bool isBuilding;
-    public bool start_timer1;
-    public bool start_timer2;
+    public bool startBuyTimer;
+    public bool startBuildTimer;
 
     public SaveData saveData;
 
@@ -91,8 +91,8 @@ public class Tile : MonoBehaviour
 
         isBuying = false;
         isBuilding = false;
-        start_timer1 = false;
-        start_timer2 = false;
+        startBuyTimer = false;
+        startBuildTimer = false;
     }
 
 
@@ -101,29 +101,29 @@ public class Tile : MonoBehaviour
     /// Update consumes the flag, steps once and restarts the timer, so the chain stops once
     /// isBuying or isBuilding is false.
     /// </summary>
-    private IEnumerator timer1()
+    private IEnumerator BuyTimer()
     {
         yield return new WaitForSeconds(0.03f);
         if (isBuying)
         {
-            start_timer1 = true;
+            startBuyTimer = true;
         }
     }
 
-    private IEnumerator timer2()
+    private IEnumerator BuildTimer()
     {
         yield return new WaitForSeconds(0.03f);
         if (isBuilding)
         {
-            start_timer2 = true;
+            startBuildTimer = true;
         }
     }
 
     private void Update()
     {
-        if (start_timer1)
+        if (startBuyTimer)
         {
-            StartCoroutine(timer1());
+            StartCoroutine(BuyTimer());
             // The dim mask shrinks by 0.08 per step: from 1 it takes 13 steps to drop below 0, and
             // the next step fires OnUpdated and OnPurchased. Those events fire here, not in
             // Purchase.
@@ -139,11 +139,11 @@ public class Tile : MonoBehaviour
                 mark.rectTransform.localScale = new Vector3(1, 1, 1);
             }
 
-            start_timer1 = false;
+            startBuyTimer = false;
         }
-        if (start_timer2)
+        if (startBuildTimer)
         {
-            StartCoroutine(timer2());
+            StartCoroutine(BuildTimer());
 
             // The background grows from 0 by 0.2 per step, about five steps, then the image the
             // same way, then the build finishes.
@@ -160,7 +160,7 @@ public class Tile : MonoBehaviour
                 BuildFinished();
                 isBuilding = false;
             }
-            start_timer2 = false;
+            startBuildTimer = false;
         }
     }
 
@@ -309,7 +309,7 @@ public class Tile : MonoBehaviour
         isBuying = true;
         MessageWindow.Instance.Close();
 
-        StartCoroutine(timer1());
+        StartCoroutine(BuyTimer());
         mark.gameObject.SetActive(true);
 
         // A relic becomes the building immediately, without the grow animation, since isBuilding
@@ -351,7 +351,7 @@ public class Tile : MonoBehaviour
         SetBuilding(newBuilding.GetComponent<Building>());
 
         isBuilding = true;
-        StartCoroutine(timer2());
+        StartCoroutine(BuildTimer());
 
         MessageWindow.Instance.Close();
 

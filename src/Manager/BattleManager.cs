@@ -16,7 +16,7 @@ namespace Manager
 
         public int round;
 
-        bool start_timer1;
+        bool startActionTimer;
         bool isDoingBattle;
 
         #region Events
@@ -37,12 +37,12 @@ namespace Manager
         {
         }
 
-        IEnumerator timer1()
+        IEnumerator ActionTimer()
         {
             yield return new WaitForSeconds(1);
             // The flag is set only while a battle is running, so a timer that finishes after
             // BattleEnd does not start another step.
-            if(isDoingBattle) start_timer1 = true;
+            if(isDoingBattle) startActionTimer = true;
         }
 
         // Update is called once per frame
@@ -50,7 +50,7 @@ namespace Manager
         {
             // Each battle step runs once per second: the flag is cleared at the end of this block,
             // and only the restarted timer sets it again.
-            if(start_timer1){
+            if(startActionTimer){
                 // Win is checked before lose, so if both sides are wiped out in the same step the
                 // battle counts as won.
                 if(IsWin()){
@@ -67,12 +67,12 @@ namespace Manager
                     // The timer is restarted before the action runs, so the next step is scheduled
                     // even if this action ends the battle; the win or lose check on the next step
                     // handles that.
-                    StartCoroutine(timer1());
+                    StartCoroutine(ActionTimer());
                     NextUnitAction();
                     // round counts single unit actions, not full passes over all units.
                     round++;
                 }
-                start_timer1 = false;
+                startActionTimer = false;
             }
         }
 
@@ -109,7 +109,7 @@ namespace Manager
 
             battleText.text = "";
             isDoingBattle = true;
-            StartCoroutine(timer1());
+            StartCoroutine(ActionTimer());
         }
 
         void AddText(string str){

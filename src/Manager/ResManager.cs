@@ -53,7 +53,7 @@ namespace Manager
             Done
         } 
         private static TileStatus[,] tmpBianLiMark;
-        private static bool _startTimer1 = false;
+        private static bool _startTimer = false;
         private static SFloat maxIncome;
         private static int markX;
         private static int markY;
@@ -87,19 +87,19 @@ namespace Manager
             instance = this;
         }
     
-        private IEnumerator timer1()
+        private IEnumerator Timer()
         {
             CalculateAllAddRes();
             yield return new WaitForSeconds(UpdateTime);
-            _startTimer1 = true;
+            _startTimer = true;
         }
     
         private void Update()
         { 
-            if (_startTimer1)
+            if (_startTimer)
             {
-                StartCoroutine(timer1());
-                _startTimer1 = false;
+                StartCoroutine(Timer());
+                _startTimer = false;
             }
         }
 
@@ -113,7 +113,7 @@ namespace Manager
 
         public static void StartTimer()
         {
-            _startTimer1 = true;
+            _startTimer = true;
         }
 
         private static void ResetGenerateBasicRes()

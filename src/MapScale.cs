@@ -10,7 +10,7 @@ public class MapScale : MonoBehaviour
     float lastDistance;
     float twoTouchDistance;
 
-    float mouseScale = 0.9f;
+    float keyScale = 0.9f;
 
     Vector2 firstTouch = Vector3.zero;
     Vector2 secondTouch = Vector3.zero;
@@ -69,14 +69,14 @@ public class MapScale : MonoBehaviour
 
                 twoTouchDistance = Vector2.Distance(firstTouch, secondTouch);
 
-                Vector3 scal1 = new Vector3(content.localScale.x, content.localScale.y, 1);
+                Vector3 currentScale = new Vector3(content.localScale.x, content.localScale.y, 1);
 
                 // Each pixel of change in finger distance changes the scale by 0.001. For example,
                 // fingers moving 50 px further apart add 0.05.
                 float p = (twoTouchDistance - lastDistance) / 1000;
 
-                Vector3 scal = new Vector3(p, p, 0);
-                content.localScale = scal1 + scal;
+                Vector3 scaleChange = new Vector3(p, p, 0);
+                content.localScale = currentScale + scaleChange;
                 content.localScale = new Vector3(Mathf.Clamp(content.localScale.x, scaleMin, scaleMax), Mathf.Clamp(content.localScale.y, scaleMin, scaleMax), 1);
 
                 lastDistance = twoTouchDistance;
@@ -105,13 +105,13 @@ public class MapScale : MonoBehaviour
 
         // Q zooms in and E zooms out. Each is ignored while the other animation runs. One press
         // starts an animation that continues after release until the next stop point.
-        if (Input.GetKey(KeyCode.Q) && mouseScale != scaleMax && !scaleSmall)
+        if (Input.GetKey(KeyCode.Q) && keyScale != scaleMax && !scaleSmall)
         {
             scaleBig = true;
             content = scrollRect.transform.GetChild(0).GetChild(0).GetComponent<RectTransform>();
         }
 
-        if (Input.GetKey(KeyCode.E) && mouseScale != scaleMin && !scaleBig)
+        if (Input.GetKey(KeyCode.E) && keyScale != scaleMin && !scaleBig)
         {
             scaleSmall = true;
             content = scrollRect.transform.GetChild(0).GetChild(0).GetComponent<RectTransform>();
@@ -119,7 +119,7 @@ public class MapScale : MonoBehaviour
 
 
 
-        // mouseScale is separate from the pinch scale, so a key step resumes from the last
+        // keyScale is separate from the pinch scale, so a key step resumes from the last
         // key-driven value, which starts at 0.9.
         if (scaleBig)
         {
@@ -132,11 +132,11 @@ public class MapScale : MonoBehaviour
             {
                 // Steps of 0.06 are taken every 0.02 s, stopping at 0.8 or 1.1. From 0.6 the steps
                 // run 0.66, 0.72, 0.78, then 0.8 and stop, so reaching 1.1 needs another press.
-                if (mouseScale >= scaleMin && mouseScale < scaleMid)
+                if (keyScale >= scaleMin && keyScale < scaleMid)
                 {
-                    mouseScale += scaleSpeed;
-                    mouseScale = Mathf.Clamp(mouseScale, scaleMin, scaleMid);
-                    content.localScale = new Vector3(mouseScale, mouseScale, 1);
+                    keyScale += scaleSpeed;
+                    keyScale = Mathf.Clamp(keyScale, scaleMin, scaleMid);
+                    content.localScale = new Vector3(keyScale, keyScale, 1);
 
                     // The position grows by 6% per step even when the clamp made the last scale
                     // step smaller.
@@ -145,21 +145,21 @@ public class MapScale : MonoBehaviour
 
                     // Clamp returns the bound exactly, so this float equality reliably ends the
                     // animation.
-                    if (mouseScale == scaleMid)
+                    if (keyScale == scaleMid)
                     {
                         scaleBig = false;
                     }
                 }
-                else if (mouseScale >= scaleMid && mouseScale < scaleMax)
+                else if (keyScale >= scaleMid && keyScale < scaleMax)
                 {
-                    mouseScale += scaleSpeed;
-                    mouseScale = Mathf.Clamp(mouseScale, scaleMid, scaleMax);
-                    content.localScale = new Vector3(mouseScale, mouseScale, 1);
+                    keyScale += scaleSpeed;
+                    keyScale = Mathf.Clamp(keyScale, scaleMid, scaleMax);
+                    content.localScale = new Vector3(keyScale, keyScale, 1);
 
                     content.localPosition = new Vector3(content.localPosition.x * 1.06f, content.localPosition.y * 1.06f, 0);
                     scaleTime = defaultScaleTime;
 
-                    if (mouseScale == scaleMax)
+                    if (keyScale == scaleMax)
                     {
                         scaleBig = false;
                     }
@@ -180,30 +180,30 @@ public class MapScale : MonoBehaviour
 
                 // Mirror of zoom-in: from 0.9 the steps run 0.84, then 0.8 and stop, and a further
                 // press is needed to reach 0.6.
-                if (mouseScale > scaleMin && mouseScale <= scaleMid)
+                if (keyScale > scaleMin && keyScale <= scaleMid)
                 {
-                    mouseScale -= scaleSpeed;
-                    mouseScale = Mathf.Clamp(mouseScale, scaleMin, scaleMid);
-                    content.localScale = new Vector3(mouseScale, mouseScale, 1);
+                    keyScale -= scaleSpeed;
+                    keyScale = Mathf.Clamp(keyScale, scaleMin, scaleMid);
+                    content.localScale = new Vector3(keyScale, keyScale, 1);
 
                     content.localPosition = new Vector3(content.localPosition.x * (1 - scaleSpeed), content.localPosition.y * (1 - scaleSpeed), 0);
                     scaleTime = defaultScaleTime;
 
-                    if (mouseScale == scaleMin)
+                    if (keyScale == scaleMin)
                     {
                         scaleSmall = false;
                     }
                 }
-                else if (mouseScale > scaleMid && mouseScale <= scaleMax)
+                else if (keyScale > scaleMid && keyScale <= scaleMax)
                 {
-                    mouseScale -= scaleSpeed;
-                    mouseScale = Mathf.Clamp(mouseScale, scaleMid, scaleMax);
-                    content.localScale = new Vector3(mouseScale, mouseScale, 1);
+                    keyScale -= scaleSpeed;
+                    keyScale = Mathf.Clamp(keyScale, scaleMid, scaleMax);
+                    content.localScale = new Vector3(keyScale, keyScale, 1);
 
                     content.localPosition = new Vector3(content.localPosition.x * (1 - scaleSpeed), content.localPosition.y * (1 - scaleSpeed), 0);
                     scaleTime = defaultScaleTime;
 
-                    if (mouseScale == scaleMid)
+                    if (keyScale == scaleMid)
                     {
                         scaleSmall = false;
                     }

@@ -120,7 +120,7 @@ public class ResetWindow : MonoBehaviour
         // Filled from the template each time, so a changed map shows its own requirement.
         hintText.text = _originalHintText.Replace("{1}", MapManager.Instance.GetCurrentMap().tileRequire.ToString());
 
-        UpdateUpgradeButton();
+        UpdateResetButton();
     }
 
 /// <summary>
@@ -175,11 +175,11 @@ public class ResetWindow : MonoBehaviour
     /// <summary>
     /// 根据回溯条件更新回溯按钮
     /// </summary>
-    private void UpdateUpgradeButton()
+    private void UpdateResetButton()
     {
         // The hint and the expected-tech display are toggled through their parent objects.
-        var hint   = hintText.transform.parent.gameObject;
-        var hintSR = sumText.transform.parent.gameObject;
+        var hint = hintText.transform.parent.gameObject;
+        var sumArea = sumText.transform.parent.gameObject;
 
         // Reset and map-change buttons are swapped with their hint counterparts depending on
         // whether a reset is allowed.
@@ -187,7 +187,7 @@ public class ResetWindow : MonoBehaviour
         {
             resetButton.gameObject.SetActive(true);
             changeMapButton.gameObject.SetActive(true);
-            hintSR.gameObject.SetActive(true);
+            sumArea.gameObject.SetActive(true);
             hintResetButton.gameObject.SetActive(false);
             hintChangeMapButton.gameObject.SetActive(false);
             hint.gameObject.SetActive(false);
@@ -196,7 +196,7 @@ public class ResetWindow : MonoBehaviour
         {
             resetButton.gameObject.SetActive(false);
             changeMapButton.gameObject.SetActive(false);
-            hintSR.gameObject.SetActive(false);
+            sumArea.gameObject.SetActive(false);
             hintResetButton.gameObject.SetActive(true);
             hintChangeMapButton.gameObject.SetActive(true);
             hint.gameObject.SetActive(true);

@@ -20,8 +20,7 @@ public class SideButtonBar : MonoBehaviour
     private void Start()
     {
         techButton.onClick.AddListener(ShowTechWindow);
-        // Despite its name, ShowResetButton opens the reset window.
-        resetButton.onClick.AddListener(ShowResetButton);
+        resetButton.onClick.AddListener(ShowResetWindow);
         settingButton.onClick.AddListener(ShowSettingWindow);
         helpButton.onClick.AddListener(ShowHelpWindow);
     }
@@ -43,7 +42,7 @@ public class SideButtonBar : MonoBehaviour
 /// <summary>
 /// 打开回溯界面
 /// </summary>
-    private void ShowResetButton()
+    private void ShowResetWindow()
     {
         resetWindow.SetActive(true);
     }

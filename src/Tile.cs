@@ -516,9 +516,9 @@ public class Tile : MonoBehaviour
         Destroy(GetComponentInChildren<Ground>().gameObject);
 
         // 创建新的
-        GameObject temp = GroundConfig.Instance.groundGoDict[saveData.groundType];
-        temp = Instantiate(temp, transform);
-        ground = temp.GetComponent<Ground>();
+        GameObject groundGo = GroundConfig.Instance.groundGoDict[saveData.groundType];
+        groundGo = Instantiate(groundGo, transform);
+        ground = groundGo.GetComponent<Ground>();
         UpdateGroundImage();
 
         // 更新是否购买
@@ -528,15 +528,15 @@ public class Tile : MonoBehaviour
         // 生成建筑
         if (saveData.isHaveBuilding)
         {
-            GameObject building = BuildingConfig.Instance.buildingGoDict[saveData.buildingType];
-            building = Instantiate(building, transform);
-            this.building = building.GetComponent<Building>();
+            GameObject buildingGo = BuildingConfig.Instance.buildingGoDict[saveData.buildingType];
+            buildingGo = Instantiate(buildingGo, transform);
+            building = buildingGo.GetComponent<Building>();
             buildingImage.enabled = true;
             buildingBg.enabled = true;
-            UpdateBuildingImage(this.building);
+            UpdateBuildingImage(building);
 
-            if (this.building.buildingTag == BuildingConfig.Tag.Special
-                || this.building.buildingTag == BuildingConfig.Tag.Buff)
+            if (building.buildingTag == BuildingConfig.Tag.Special
+                || building.buildingTag == BuildingConfig.Tag.Buff)
             {
                 lvBar.gameObject.SetActive(false);
             }
@@ -546,9 +546,9 @@ public class Tile : MonoBehaviour
             }
 
             // Level is applied after instantiation and before the barrack setup below.
-            this.building.lv = saveData.buildingLv;
+            building.lv = saveData.buildingLv;
 
-            if (this.building.buildingTag == BuildingConfig.Tag.Unit)
+            if (building.buildingTag == BuildingConfig.Tag.Unit)
             {
                 Barrack barrack = GetComponentInChildren<Barrack>();
                 barrack.unit = UnitManager.Instance.AddUnits(barrack);

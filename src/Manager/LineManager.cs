@@ -47,9 +47,9 @@ namespace Manager
             // Ignoring layout keeps the map content's layout group from moving the layer and its
             // arrows.
             _lineLayer.GetComponent<LayoutElement>().ignoreLayout = true;
-            var mapContentRect = _lineLayer.GetComponent<RectTransform>();
-            mapContentRect.position = tile.transform.position;
-            mapContentRect.pivot =
+            var lineLayerRect = _lineLayer.GetComponent<RectTransform>();
+            lineLayerRect.position = tile.transform.position;
+            lineLayerRect.pivot =
                 new Vector2(0.0f,
                     0.5f);
             foreach (var t in inputTiles)
@@ -71,10 +71,10 @@ namespace Manager
                 // Adding 180 degrees flips the direction, because the right-end pivot makes the
                 // arrow extend toward negative local x. An input tile straight to the right (atan2
                 // = 0) gives 180, so the arrow points away from it.
-                var angel = Math.Atan2((inputPosition2D.y - tilePosition2D.y),
+                var angle = Math.Atan2((inputPosition2D.y - tilePosition2D.y),
                                 (inputPosition2D.x - tilePosition2D.x))
                             * 180 / Math.PI + 180;
-                rect.transform.rotation = Quaternion.Euler(0, 0, Convert.ToSingle(angel));
+                rect.transform.rotation = Quaternion.Euler(0, 0, Convert.ToSingle(angle));
             }
 
             foreach (var t in outputTiles)
@@ -92,10 +92,10 @@ namespace Manager
                 lineGo.SetAsFirstSibling();
                 var distance = Vector2.Distance(tilePosition2D, outputPosition2D);
                 rect.sizeDelta = new Vector2(distance, rect.sizeDelta.y);
-                var angel = Math.Atan2((outputPosition2D.y - tilePosition2D.y),
+                var angle = Math.Atan2((outputPosition2D.y - tilePosition2D.y),
                                 (outputPosition2D.x - tilePosition2D.x))
                             * 180 / Math.PI;
-                rect.transform.rotation = Quaternion.Euler(0, 0, Convert.ToSingle(angel));
+                rect.transform.rotation = Quaternion.Euler(0, 0, Convert.ToSingle(angle));
             }
         }
         /// <summary>

@@ -41,9 +41,9 @@ namespace Manager
         public void Init()
         {
             mapDict.Clear();
-            foreach (var i in MapConfig.Instance.maps)
+            foreach (var map in MapConfig.Instance.maps)
             {
-                mapDict.Add(i.id, i);
+                mapDict.Add(map.id, map);
             }
 
             // Arrays are sized from the map count, so any id above the count, or below 1, indexes
@@ -82,9 +82,9 @@ namespace Manager
         {
             // Old children are destroyed only at the end of the frame, so the new map shares the
             // parent with them until then.
-            foreach (Transform transform in mapContent)
+            foreach (Transform child in mapContent)
             {
-                Destroy(transform.gameObject);
+                Destroy(child.gameObject);
             }
 
             var mapGo = Instantiate(map.mapGo, mapContent);

@@ -50,9 +50,8 @@ public class Barrack : MonoBehaviour
     {
         // Throws if techType has no entry in techDict.
         var tech = TechManager.Instance.techDict[techType];
-        var str = tech.buffStr;
         // Only a "×" buff scales gained points; any other buff string leaves value as passed.
-        if (str == "×")
+        if (tech.buffStr == "×")
         {
             value *= tech.GetBuff(tech.lv);
         }

@@ -77,10 +77,7 @@ public class BuildButton : MonoBehaviour
         }
         else
         {
-            var info = "需要\n";
-            info += text;
-            info += "地形";
-            groundInfo.text = info;
+            groundInfo.text = "需要\n" + text + "地形";
             cover2.SetActive(true);
         }
     }

@@ -81,13 +81,11 @@ public class MapScale : MonoBehaviour
 
                 lastDistance = twoTouchDistance;
 
-                float z = p;
-
                 // Position scales only while the scale is strictly inside 0.6 to 1.1, so content
                 // held at a limit does not keep drifting.
                 if (content.localScale.x < scaleMax && content.localScale.x > scaleMin)
                 {
-                    content.localPosition = new Vector3(content.localPosition.x * (1 + z), content.localPosition.y * (1 + z), 0);
+                    content.localPosition = new Vector3(content.localPosition.x * (1 + p), content.localPosition.y * (1 + p), 0);
                 }
             }
 

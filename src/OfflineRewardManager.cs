@@ -121,9 +121,8 @@ public class OfflineRewardManager : MonoBehaviour
         SFloat rewardMake = ResManager.RewardRes[Config.ResConfig.BasicType.Make];
         SFloat rewardMana = ResManager.RewardRes[Config.ResConfig.BasicType.Mana];
         int rewardMan = UnitManager.Instance.GetRewardMan();
-        int tmpRewardMul = rewardMul;
 
-        OfflineRewardWindow.Instance.SetReward(rewardTime, rewardFood, rewardMake, rewardMana, rewardMan, tmpRewardMul);
+        OfflineRewardWindow.Instance.SetReward(rewardTime, rewardFood, rewardMake, rewardMana, rewardMan, rewardMul);
 
         _isWaitingUpdateRewardWindow = false;
     }
@@ -141,9 +140,8 @@ public class OfflineRewardManager : MonoBehaviour
             SFloat rewardMake = ResManager.RewardRes[Config.ResConfig.BasicType.Make];
             SFloat rewardMana = ResManager.RewardRes[Config.ResConfig.BasicType.Mana];
             int rewardMan = UnitManager.Instance.GetRewardMan();
-            int tmpRewardMul = rewardMul;
 
-            OfflineRewardWindow.Instance.SetReward(rewardTime, rewardFood, rewardMake, rewardMana, rewardMan, tmpRewardMul);
+            OfflineRewardWindow.Instance.SetReward(rewardTime, rewardFood, rewardMake, rewardMana, rewardMan, rewardMul);
             
             _isWaitingUpdateRewardWindow = false;
         }

@@ -56,7 +56,7 @@ public class TimeSync : MonoBehaviour
                 Convert.ToInt64(www.text.Replace("{\"api\":\"mtop.common.getTimestamp\",\"v\":\"*\",\"ret\":[\"SUCCESS::接口调用成功\"],\"data\":{\"t\":\"","").Replace("\"}}",""));
 
             DateTime dtStamp = new System.DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-            _syncedTimeUtc = dtStamp.AddMilliseconds(Convert.ToDouble(timeStamp));
+            _syncedTimeUtc = dtStamp.AddMilliseconds(timeStamp);
             // Paired with the timestamp so UtcNow adds only the seconds elapsed since this sync.
             _syncedTimeUnity = Time.realtimeSinceStartup;
 

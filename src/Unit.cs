@@ -116,13 +116,12 @@ public class Unit : MonoBehaviour
 
     public SaveData CreateSaveData()
     {
-        SaveData ret = new SaveData
+        return new SaveData
         {
             Id = this.id,
             Lv = this.lv,
             Man = this.man,
         };
-        return ret;
     }
 
     /// <summary>

@@ -189,17 +189,17 @@ public class UpgradeButton : MonoBehaviour
         float tmpVal = 0;  
         if (tmp < 10 && building.lv < 100)
         {
-            tmpVal = (float)tmp / 10f;
+            tmpVal = tmp / 10f;
         } else if (tmp < 25 && building.lv < 100)
         {
             // Here tmp is 10–24, so tmp % 25 equals tmp.
-            tmpVal = ((float)tmp % 25f - 10f) / 15f;
+            tmpVal = (tmp % 25f - 10f) / 15f;
         } else if (building.lv < 100)
         {
-            tmpVal = (float)tmp % 25f / 25f;
+            tmpVal = tmp % 25f / 25f;
         } else
         {
-            tmpVal = (float)tmp % 50f / 50f;
+            tmpVal = tmp % 50f / 50f;
         }
         upgradeBar.size = tmpVal;
         // Unit buildings raise unit stats at the milestone; other buildings raise output.

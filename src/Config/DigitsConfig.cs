@@ -25,22 +25,19 @@ namespace Config {
         public string ShowSFloat(SFloat sFloat) {
             // Shows one decimal unless it is zero. Examples: 1.5 gives "1.5", 2.0 gives "2", and
             // 10.0 gives "10". Digits beyond text.Length give "??" and log an error.
-            string str = "";
             string temp = sFloat.Num.ToString("0.0");
             if (temp[temp.Length-1] == '0') { 
                 temp = sFloat.Num.ToString("0");
             }
             if (sFloat.Digits == 0) {
-                str = temp;
-                return str;
+                return temp;
             }
             if (sFloat.Digits <= text.Length) {
-                str = temp + text[sFloat.Digits - 1];
+                return temp + text[sFloat.Digits - 1];
             } else {
-                str = temp + "??";
                 Debug.LogError("数值溢出 当前位数为" + sFloat.Digits);
+                return temp + "??";
             }
-            return str;
         }
 
 
@@ -48,19 +45,16 @@ namespace Config {
         /// Rounds to a whole number before adding the suffix, for example 3.6 gives "4".
         /// </summary>
         public string ShowSFloatWhitInteger(SFloat sFloat) {
-            string str = "";
             string temp = sFloat.Num.ToString("0");
             if (sFloat.Digits == 0) {
-                str = temp;
-                return str;
+                return temp;
             }
             if (sFloat.Digits <= text.Length) {
-                str = temp + text[sFloat.Digits - 1];
+                return temp + text[sFloat.Digits - 1];
             } else {
-                str = temp + "??";
                 Debug.LogError("数值溢出 当前位数为" + sFloat.Digits);
+                return temp + "??";
             }
-            return str;
         }
     }
 }

@@ -19,11 +19,8 @@ namespace Utils
 
         public const int FloatLength = 15;
 
-        public SFloat()
+        public SFloat() : this(0)
         {
-            SFloat ret = new SFloat(0);
-            this.Num = ret.Num;
-            this.Digits = ret.Digits;
         }
 
         /// <summary>
@@ -469,8 +466,7 @@ namespace Utils
         /// </summary>
         public static float Float(SFloat value)
         {
-            float ret = 0;
-            ret = value.Num;
+            float ret = value.Num;
             for (int i = value.Digits; i > 0; i--)
             {
                 ret *= 1000f;
@@ -484,18 +480,16 @@ namespace Utils
         /// </summary>
         public static string GetTimer(SFloat speed, SFloat need)
         {
-            string ret = "-";
             if (CompareTo(speed, SFloat.Zero) == 0)
             {
-                return ret;
+                return "-";
             }
 
-            float tmpNum = (float)Float(need / speed);
+            float tmpNum = Float(need / speed);
 
             if (tmpNum < 60)
             {
-                ret = ((int)tmpNum) + "s";
-                return ret;
+                return ((int)tmpNum) + "s";
             }
             else
             {
@@ -503,16 +497,14 @@ namespace Utils
                 tmpNum = tmpNum % 60;
                 if (tmpMinute < 60)
                 {
-                    ret = ((int)tmpMinute) + "m" + ((int)tmpNum) + "s";
-                    return ret;
+                    return ((int)tmpMinute) + "m" + ((int)tmpNum) + "s";
                 } else
                 {
                     float tmpHour = tmpMinute / 60f;
                     tmpMinute = tmpMinute % 60f;
                     if (tmpHour < 24f)
                     {
-                        ret = ((int)tmpHour) + "h" + ((int)tmpMinute) + "m";
-                        return ret;
+                        return ((int)tmpHour) + "h" + ((int)tmpMinute) + "m";
                     }
                     else
                     {
@@ -520,12 +512,10 @@ namespace Utils
                         tmpHour = tmpHour % 24f;
                         if (tmpDay < 7f)
                         {
-                            ret = ((int)tmpDay) + "d" + ((int)tmpHour) + "h";
-                            return ret;
+                            return ((int)tmpDay) + "d" + ((int)tmpHour) + "h";
                         } else
                         {
-                            ret = "> 1week";
-                            return ret;
+                            return "> 1week";
                         }
                     }
 

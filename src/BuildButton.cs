@@ -277,7 +277,7 @@ public class BuildButton : MonoBehaviour
         }
 
         // At most 8 barracks; this overrides the cost text.
-        if (building.buildingTag == BuildingConfig.Tag.Unit && UnitManager.Instance.unitCount >= 8)
+        if (building.buildingTag == BuildingConfig.Tag.Unit && UnitManager.Instance.unitCount >= UnitManager.UnitCountMax)
         {
             cost1Text.text = "已达兵营上限";
             canBuild = false;

@@ -138,7 +138,7 @@ public class MapScale : MonoBehaviour
 
                     // The position grows by 6% per step even when the clamp made the last scale
                     // step smaller.
-                    content.localPosition = new Vector3(content.localPosition.x * 1.06f, content.localPosition.y * 1.06f, 0);
+                    content.localPosition = new Vector3(content.localPosition.x * (1 + scaleSpeed), content.localPosition.y * (1 + scaleSpeed), 0);
                     scaleTime = defaultScaleTime;
 
                     // Clamp returns the bound exactly, so this float equality reliably ends the
@@ -154,7 +154,7 @@ public class MapScale : MonoBehaviour
                     keyScale = Mathf.Clamp(keyScale, scaleMid, scaleMax);
                     content.localScale = new Vector3(keyScale, keyScale, 1);
 
-                    content.localPosition = new Vector3(content.localPosition.x * 1.06f, content.localPosition.y * 1.06f, 0);
+                    content.localPosition = new Vector3(content.localPosition.x * (1 + scaleSpeed), content.localPosition.y * (1 + scaleSpeed), 0);
                     scaleTime = defaultScaleTime;
 
                     if (keyScale == scaleMax)

@@ -54,10 +54,10 @@ namespace Utils
 
             string tmpStr = "";
 
-            int tmpIndex = str.Length % 3;
+            int tmpIndex = str.Length % n;
             if (tmpIndex == 0)
             {
-                tmpIndex = 3;
+                tmpIndex = n;
                 Digits--;
             }
 
@@ -98,9 +98,9 @@ namespace Utils
             Num = f;
             Digits = 0;
 
-            while (Num / 1000 > 1)
+            while (Num / Thousand > 1)
             {
-                Num = Num / 1000;
+                Num = Num / Thousand;
                 Digits++;
             }
         }
@@ -110,9 +110,9 @@ namespace Utils
             Num = i;
             Digits = 0;
 
-            while (Num / 1000 > 1)
+            while (Num / Thousand > 1)
             {
-                Num = Num / 1000;
+                Num = Num / Thousand;
                 Digits++;
             }
         }
@@ -185,7 +185,7 @@ namespace Utils
 
             for (int i = 0; i < index; i++)
             {
-                ret.Num = ret.Num / 1000f;
+                ret.Num = ret.Num / Thousand;
             }
 
             ret.Digits = big.Digits;
@@ -218,15 +218,15 @@ namespace Utils
             float nNum = big.Num + small.Num;
             int nDigit = big.Digits;
 
-            while (nNum / 1000 > 1)
+            while (nNum / Thousand > 1)
             {
-                nNum /= 1000f;
+                nNum /= Thousand;
                 nDigit++;
             }
 
             while (nNum < 1 && nDigit > 0)
             {
-                nNum *= 1000f;
+                nNum *= Thousand;
                 nDigit--;
             }
 
@@ -258,15 +258,15 @@ namespace Utils
             float nNum = big.Num - small.Num;
             int nDigit = big.Digits;
 
-            while (nNum / 1000 > 1)
+            while (nNum / Thousand > 1)
             {
-                nNum /= 1000f;
+                nNum /= Thousand;
                 nDigit++;
             }
 
             while (nNum < 1 && nDigit > 0)
             {
-                nNum *= 1000f;
+                nNum *= Thousand;
                 nDigit--;
             }
 
@@ -294,15 +294,15 @@ namespace Utils
 
             int nDigit = a.Digits + b.Digits;
 
-            while (nNum / 1000 > 1)
+            while (nNum / Thousand > 1)
             {
-                nNum /= 1000f;
+                nNum /= Thousand;
                 nDigit++;
             }
 
             while (nNum < 1 && nDigit > 0)
             {
-                nNum *= 1000f;
+                nNum *= Thousand;
                 nDigit--;
             }
 
@@ -328,15 +328,15 @@ namespace Utils
 
             int nDigit = a.Digits + b.Digits;
 
-            while (nNum / 1000 > 1)
+            while (nNum / Thousand > 1)
             {
-                nNum /= 1000f;
+                nNum /= Thousand;
                 nDigit++;
             }
 
             while (nNum < 1 && nDigit > 0)
             {
-                nNum *= 1000f;
+                nNum *= Thousand;
                 nDigit--;
             }
 
@@ -360,15 +360,15 @@ namespace Utils
 
             int nDigit = a.Digits + b.Digits;
 
-            while (nNum / 1000 > 1)
+            while (nNum / Thousand > 1)
             {
-                nNum /= 1000f;
+                nNum /= Thousand;
                 nDigit++;
             }
 
             while (nNum < 1 && nDigit > 0)
             {
-                nNum *= 1000f;
+                nNum *= Thousand;
                 nDigit--;
             }
 
@@ -405,16 +405,16 @@ namespace Utils
             float nNum = a.Num / b.Num;
             int nDigit = 0;
 
-            while (nNum / 1000 > 1)
+            while (nNum / Thousand > 1)
             {
-                nNum /= 1000f;
+                nNum /= Thousand;
                 nDigit++;
             }
 
             while (nNum < 1 && nDigit > 0)
             {
                 nDigit--;
-                nNum *= 1000f;
+                nNum *= Thousand;
             }
 
             ret.Num = nNum;
@@ -435,22 +435,22 @@ namespace Utils
             if (d % 2 == 1)
             {
                 d--;
-                v = v * 1000f;
+                v = v * Thousand;
             }
 
             d = d / 2;
 
             v = Mathf.Sqrt(v);
 
-            while (v / 1000 > 1)
+            while (v / Thousand > 1)
             {
-                v /= 1000f;
+                v /= Thousand;
                 d++;
             }
 
             while (v < 1 && d > 0)
             {
-                v *= 1000f;
+                v *= Thousand;
                 d--;
             }
 
@@ -469,7 +469,7 @@ namespace Utils
             float ret = value.Num;
             for (int i = value.Digits; i > 0; i--)
             {
-                ret *= 1000f;
+                ret *= Thousand;
             }
             return ret;
         }

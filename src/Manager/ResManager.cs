@@ -76,7 +76,7 @@ namespace Manager
             {
                 UpdateAllRes();
             };
-            Tech.OnUpgraded += tmpBuilding =>
+            Tech.OnUpgraded += techType =>
             {
                 UpdateAllRes();
             };
